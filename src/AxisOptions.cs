@@ -1,0 +1,9 @@
+/// <summary>
+/// Limits which joystick axes report input.
+/// </summary>
+public enum AxisOptions
+{
+    Both,
+    Horizontal,
+    Vertical
+}

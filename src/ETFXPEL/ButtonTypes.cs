@@ -1,0 +1,9 @@
+namespace ETFXPEL
+{
+    public enum ButtonTypes
+    {
+        NotDefined,
+        Previous,
+        Next
+    }
+}

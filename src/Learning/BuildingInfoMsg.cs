@@ -1,0 +1,39 @@
+using System.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+
+namespace Learning
+{
+    /// <summary>
+    /// Feedback shown after a successful placement: plays all particle systems and pops the text
+    /// for 2.5 s.
+    /// </summary>
+    public class BuildingInfoMsg : MonoBehaviour
+    {
+        public TMP_Text msgText;
+        public ParticleSystem[] particleSystems;
+
+        void Start()
+        {
+            foreach (var particleSystem in particleSystems)
+            {
+                particleSystem.Stop();
+            }
+        }
+
+        public async void ShowMsg(string msg,Transform buildingElementTransform)
+        {
+            var scaleUIText = msgText.GetComponent<UI_Scale>();
+            foreach (var particleSystem in particleSystems)
+            {
+                particleSystem.Play();
+            }
+
+            scaleUIText.Execute();
+            // The text stays scaled in for 2500 ms; calls that overlap can undo each other's
+            // scaling early.
+            await Task.Delay(2500);
+            scaleUIText.Undo();
+        }
+    }
+}

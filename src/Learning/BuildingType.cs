@@ -1,0 +1,10 @@
+namespace Learning
+{
+    public enum BuildingType
+    {
+        SolomonTemple,
+        BuildingA,
+        BuildingB,
+        BuildingC
+    }
+}

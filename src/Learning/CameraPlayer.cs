@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Learning
+{
+    /// <summary>
+    /// Marker component with no behaviour.
+    /// </summary>
+    public class CameraPlayer : MonoBehaviour
+    {
+    }
+}

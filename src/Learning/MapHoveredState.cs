@@ -1,0 +1,8 @@
+namespace Learning
+{
+    public enum MapHoveredState
+    {
+        hovered,
+        notHovered
+    }
+}

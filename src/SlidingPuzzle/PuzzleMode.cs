@@ -1,0 +1,8 @@
+namespace SlidingPuzzle
+{
+    public enum PuzzleMode
+    {
+        Swap,
+        Sliding
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SlidingPuzzle.UI
+{
+    public class UISegmentedMode : MonoBehaviour
+    {
+        [SerializeField] private PuzzleManager manager;
+        [SerializeField] private Toggle swapToggle;      // "Swap"
+        [SerializeField] private Toggle slidingToggle;   // "Sliding"
+
+        void Start()
+        {
+            // The swap toggle starts on whenever a manager is assigned. The sliding toggle keeps
+            // its scene value.
+            if (swapToggle)
+                swapToggle.isOn = manager != null && manager.GetComponent<PuzzleManager>() != null; // sync initial visual
+        }
+    }
+}

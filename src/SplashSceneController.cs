@@ -26,7 +26,7 @@ public class SplashSceneController : MonoBehaviour
         
         if (!shownBefore)
         {
-            ShowSplash();
+            ShowParental();
         }
         else
         {

@@ -185,6 +185,7 @@ namespace Learning
 
         public void OnHovered(bool isHovered, MapCity mapCity, ShopItem shopItem)
         {
+            if (mapCity == this) StartCoroutine(HoverCoroutine(isHovered));
         }
         /// <summary>
         /// True when the save holds any record for this city name. Only the first match is used.

@@ -1,4 +1,3 @@
-using ObtaTix.Scipts.UI.Game_Ui;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

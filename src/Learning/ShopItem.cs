@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
-using static Accessories;
+using static Learning.Accessories;
 
 namespace Learning
 {

@@ -72,7 +72,7 @@ namespace Learning {
                 {
                     SetMsgText(Text3);
                 }
-                else if (failureType == FailureType.incorrectPosition)
+                else if (failureType == FailureType.incorrectBuilding)
                 {
                     SetMsgText(Text4);
                 }   

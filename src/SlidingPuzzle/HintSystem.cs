@@ -145,7 +145,7 @@ namespace SlidingPuzzle
                 if (_activeHintRoutine != null) StopCoroutine(_activeHintRoutine);
 
                 // play mode-specific hint
-                _activeHintRoutine = StartCoroutine(manager.CurrentMode == PuzzleMode.SwapAnywhere
+                _activeHintRoutine = StartCoroutine(manager.CurrentMode == PuzzleMode.Swap
                     ? HintSwap()
                     : HintSlide());
                 return;

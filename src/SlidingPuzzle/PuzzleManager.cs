@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using PuzzleGame.Economy;
 
 namespace SlidingPuzzle
 {
@@ -257,7 +258,7 @@ namespace SlidingPuzzle
                 int seconds = SecondsFor(config.mode, config.gridSize);
                 // Reset silently and paused, so the countdown does not run during the solved
                 // preview or the shuffle. It starts only after the shuffle finishes.
-                timer.ResetTimer(seconds, silent: true);
+                timer.ResetTimer(seconds, pause: true);
                 timer.Pause();
             }
 

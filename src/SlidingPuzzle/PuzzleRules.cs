@@ -65,35 +65,4 @@ namespace SlidingPuzzle
         }
     }
 
-    /// <summary>
-    /// Interface for a gameplay mode.
-    /// </summary>
-    public interface IPuzzleMode
-    {
-        /// <summary>
-        /// The mode keeps this context and reads and writes its tiles and empty index directly.
-        /// </summary>
-        void Initialize(PuzzleContext context);
-
-        /// <summary>
-        /// Called on left click/tap.
-        /// Return move if any.
-        /// </summary>
-        PuzzleMove? OnTileClicked(Tile t);
-
-        /// <summary>
-        /// Apply a move as broadcasted by an external source.
-        /// </summary>
-        void ApplyRemoteMove(PuzzleMove move);
-
-        /// <summary>
-        /// Apply a deterministic shuffle.
-        /// </summary>
-        void Shuffle(int seed);
-
-        /// <summary>
-        /// Check win condition.
-        /// </summary>
-        bool IsSolved();
-    }
 }

@@ -3,11 +3,6 @@ using UnityEngine;
 
 namespace SlidingPuzzle
 {
-    public interface IImageSlicer
-    {
-        List<Sprite> Slice(Sprite src, int rows, int cols);
-    }
-
     public class SpriteSlicer : IImageSlicer
     {
         public List<Sprite> Slice(Sprite src, int rows, int cols)

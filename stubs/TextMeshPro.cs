@@ -1,0 +1,84 @@
+// Stand-in for Unity's TextMeshPro package (TMPro: TMP_Text, TextMeshProUGUI, TextMeshPro,
+// TMP_FontAsset, TMP_Dropdown): own plain code so the project's scripts run outside Unity. Nothing
+// is drawn; a text keeps its string, colour, size and font for the host's dump.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_FontAsset : ScriptableObject { }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_text = "";
+        [SerializeField] protected TMP_FontAsset m_fontAsset;
+        [SerializeField] protected float m_fontSize = 36f;
+
+        public virtual string text { get => m_text; set => m_text = value ?? ""; }
+        public TMP_FontAsset font { get => m_fontAsset; set => m_fontAsset = value; }
+        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
+    }
+
+    /// <summary>A text on a canvas.</summary>
+    public class TextMeshProUGUI : TMP_Text { }
+
+    /// <summary>A text in the 3D world.</summary>
+    public class TextMeshPro : TMP_Text { }
+
+    /// <summary>
+    /// value picks one of options and the caption shows its text. With a placeholder set, value
+    /// may also be -1 (nothing chosen: the placeholder shows); without one it stays within the
+    /// options.
+    /// </summary>
+    public class TMP_Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string m_Text;
+            [SerializeField] private Sprite m_Image;
+            public OptionData() { }
+            public OptionData(string text) { m_Text = text; }
+            public OptionData(Sprite image) { m_Image = image; }
+            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
+            public string text { get => m_Text; set => m_Text = value; }
+            public Sprite image { get => m_Image; set => m_Image = value; }
+        }
+
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] private TMP_Text m_CaptionText;
+        [SerializeField] private Graphic m_Placeholder;
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private int m_Value;
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+        public TMP_Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
+        public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; RefreshShownValue(); } }
+        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
+        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public int value { get => m_Value; set => Set(value, true); }
+
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        /// <summary>Nothing happens for the current value or with no options; else clamped.</summary>
+        private void Set(int input, bool sendCallback)
+        {
+            if (input == m_Value || m_Options.Count == 0) return;
+            m_Value = Mathf.Clamp(input, m_Placeholder ? -1 : 0, m_Options.Count - 1);
+            RefreshShownValue();
+            if (sendCallback) m_OnValueChanged.Invoke(m_Value);
+        }
+
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText)
+                m_CaptionText.text = m_Options.Count > 0 && m_Value >= 0
+                    ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
+            if (m_Placeholder) m_Placeholder.enabled = m_Options.Count == 0 || m_Value == -1;
+        }
+    }
+}

@@ -23,7 +23,7 @@ public class GameInput
             Point = _map.AddAction("Point", InputActionType.Value, "<Pointer>/position");
             Click = _map.AddAction("Click", InputActionType.Button, "<Pointer>/press");
             ScrollWheel = _map.AddAction("ScrollWheel", InputActionType.Value, "<Mouse>/scroll");
-            MiddleClick = _map.AddAction("MiddleClick", InputActionType.Button, "<Mouse>/middleButton");
+            MiddleClick = _map.AddAction("MiddleClick", InputActionType.PassThrough, "<Mouse>/middleButton");
             LeftClick = _map.AddAction("LeftClick", InputActionType.Button, "<Mouse>/leftButton");
         }
 

@@ -11,6 +11,7 @@ namespace Host
             Shell.Start(args.Length > 0 ? args[0] : "0");
             string line;
             while ((line = Console.ReadLine()) != null) Shell.Execute(line);
+            UnityEngine.PlayerPrefs.Save(); // the end of input is the player's quit: Unity writes the preferences then
         }
     }
 }

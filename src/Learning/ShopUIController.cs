@@ -164,7 +164,7 @@ namespace Learning
                 {
                     if (item.itemId == BuildingItemForGift.GetItemId())
                     {
-                        temp.isLocked = false;
+                        item.isLocked = false;
                         temp.itemId = BuildingItemForGift.GetItemId();
                         item.totalPurchased = 1;
                     }
@@ -192,7 +192,6 @@ namespace Learning
 
             
 
-            SpawnShopItems(0);
         }
 
         [ContextMenu("Spawn Shop Items")]

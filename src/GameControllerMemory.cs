@@ -422,7 +422,7 @@ public class GameControllerMemory : MonoBehaviour
     {
         try
         {
-            Learning.Accessories.SetTotalCoins(Learning.Accessories.GetTotalCoins() + amount);
+            Learning.Accessories.SetTotalCoins(amount);
             if (Learning.ShopUIController.Instance != null)
                 Learning.ShopUIController.Instance.coinText.text =
                     Learning.Accessories.GetTotalCoins().ToString();

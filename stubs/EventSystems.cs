@@ -297,10 +297,12 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
                 return true;
             }
-            var control = pressed.pointerPress;
+            // Judged before the click, which may change it (a tapped card locks itself).
+            bool usable = reached && Interactable(pressed.pointerPress);
+            if (reached) error = LastError;
             Release(pos, reached ? target : null);
             LastError = error;
-            return reached && Interactable(control);
+            return usable;
         }
 
         /// <summary>Releases the press in progress at pos over whatever is there (the host's plain

@@ -67,6 +67,13 @@ namespace UnityEngine.UI
     /// <summary>Clips the raycasts of the objects under it to its rect.</summary>
     public class RectMask2D : UIBehaviour { }
 
+    /// <summary>Only ignoreLayout: a child with it on is left out of its parent's layout group.</summary>
+    public class LayoutElement : UIBehaviour
+    {
+        [SerializeField] private bool m_IgnoreLayout;
+        public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
+    }
+
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private bool m_Interactable = true;
@@ -251,7 +258,7 @@ namespace UnityEngine.UI
 
         protected RectTransform rectTransform => (RectTransform)transform;
         protected List<RectTransform> rectChildren
-            => transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Cast<RectTransform>().ToList();
+            => transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && !(t.GetComponent<LayoutElement>() is LayoutElement l && l.enabled && l.ignoreLayout)).Cast<RectTransform>().ToList();
 
         /// <summary>The layout is recomputed each frame while the group is enabled.</summary>
         protected virtual void LateUpdate() => SetLayout();

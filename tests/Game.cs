@@ -27,6 +27,7 @@ namespace Tests
             Time.timeScale = 1f;
             Accessories.isGoingToShopDirectly = false;
             StoreStandIn.AnswerPaid = false;
+            PlayerLoop.Install(); // a new app: an earlier test's pending async continuations never run
             foreach (var f in typeof(InputController).GetFields(BindingFlags.Static | BindingFlags.Public))
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
             Run(() => Host.Shell.Start(scene));

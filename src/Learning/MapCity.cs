@@ -185,7 +185,10 @@ namespace Learning
 
         public void OnHovered(bool isHovered, MapCity mapCity, ShopItem shopItem)
         {
-            if (mapCity == this) StartCoroutine(HoverCoroutine(isHovered));
+            if (mapCity != this) return;
+            // A quick leave would otherwise race the scale-up still running.
+            StopAllCoroutines();
+            StartCoroutine(HoverCoroutine(isHovered));
         }
         /// <summary>
         /// True when the save holds any record for this city name. Only the first match is used.

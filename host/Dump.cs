@@ -78,7 +78,10 @@ namespace Host
         }
 
         private static string Line(string s) => s.Replace("\n", "\\n");
-        private static string Name(UnityEngine.Object o) => o == null ? "none" : o.name;
+        private static string Name(UnityEngine.Object o) => o == null ? "none" : o.name + (o is Sprite s ? Slice(s) : "");
+        /// <summary>A sprite cut from part of its texture shows its rect: " [x,y w×h]".</summary>
+        private static string Slice(Sprite s) => s.texture == null || s.rect.Equals(new Rect(0, 0, s.texture.width, s.texture.height)) ? ""
+            : $" [{N(s.rect.x)},{N(s.rect.y)} {N(s.rect.width)}×{N(s.rect.height)}]";
         private static string Tint(Color c) => c == Color.white ? "" : $" colour {N(c.r)},{N(c.g)},{N(c.b)},{N(c.a)}";
         private static string N(float f) => Math.Round(f, 2).ToString(CultureInfo.InvariantCulture);
         private static string V(Vector3 v) => $"({N(v.x)}, {N(v.y)}" + (v.z != 0 ? $", {N(v.z)})" : ")");

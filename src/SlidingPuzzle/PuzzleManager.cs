@@ -380,9 +380,7 @@ namespace SlidingPuzzle
                 // capped at 1000. The lower bound of 60 is never reached, because the grid is at
                 // least 2 and 2x2 gives 64.
                 int steps = Mathf.Clamp(grid * grid * 16, 60, 1000);
-                // The random moves begin with the gap in the last cell, matching the solved layout
-                // from BuildSolved.
-                emptyIndex = grid * grid - 1;
+                // The random moves begin from the current gap: the last cell after BuildSolved.
                 Shuffler.SlidingRandomMoves(tiles, Layout, grid, ref emptyIndex, rng, steps);
             }
 
@@ -409,9 +407,11 @@ namespace SlidingPuzzle
             // Moves only into a cell orthogonally next to the gap. Any other tap is ignored.
             if (!Shuffler.AreAdjacent(grid, t.currentIndex, emptyIndex)) return;
             int a = t.currentIndex;
+            var gap = FindByCurrentIndex(emptyIndex);
             t.SetCurrentIndex(emptyIndex);
             t.Rect.anchoredPosition = Layout.PositionForIndex(emptyIndex);
             // The gap takes the cell the tile left.
+            if (gap != null) { gap.SetCurrentIndex(a); gap.Rect.anchoredPosition = Layout.PositionForIndex(a); }
             emptyIndex = a;
             CheckWin();
         }

@@ -116,6 +116,7 @@ namespace SlidingPuzzle
 
             var neigh = new List<int>(4);
             int avoidBack = -1;
+            var gap = FindByCurrentIndex(tiles, emptyIndex);
 
             for (int m = 0; m < moves; m++)
             {
@@ -144,6 +145,7 @@ namespace SlidingPuzzle
                 }
 
                 // Update empty to the chosen spot
+                if (gap != null) { gap.Rect.anchoredPosition = layout.PositionForIndex(chosen); gap.SetCurrentIndex(chosen); }
                 avoidBack = emptyIndex;     // next step won't go back here
                 emptyIndex = chosen;
             }

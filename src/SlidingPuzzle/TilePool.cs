@@ -36,8 +36,9 @@ namespace SlidingPuzzle
                 var t = tiles[i];
                 t.gameObject.SetActive(true);
                 // Square tiles at the layout's cell size.
-                t.Rect.sizeDelta = new Vector2(cell, cell);
-                t.Rect.localScale = Vector3.one;
+                var rt = t.GetComponent<RectTransform>();
+                rt.sizeDelta = new Vector2(cell, cell);
+                rt.localScale = Vector3.one;
             }
         }
     }

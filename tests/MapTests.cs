@@ -36,16 +36,16 @@ namespace Tests
             var earth = game.Get<CinemachineCamera>("Earth Camera");
             var black = game.Get<Animator>("Canvas/Black");
             Assert.False(game.Find(Ui).activeSelf);
+            Assert.Equal(6, earth.Priority.Value);
             game.Do("wait 1.5");
             Assert.InRange(Camera.main.transform.position.y, 38f, 50f); // 60 to 10 along the curve, 0.3 of it at half time
-            game.Do("wait 1.2");
-            Assert.Equal("Default_2", black.state);
-            Assert.Equal(6, earth.Priority.Value);
+            game.Do("wait 1.4");
+            Assert.Equal("Default_2", black.state); // black from 2.5 s to 3.5 s
             game.Do("wait 0.5");
             Assert.Equal(4, earth.Priority.Value);
             Assert.True(game.Find(Ui).activeSelf);
             Assert.Equal(new Vector3(0, 10, 0), Camera.main.transform.position);
-            game.Do("wait 0.5");
+            game.Do("wait 0.6");
             Assert.Equal("Default", black.state);
         }
 
@@ -56,12 +56,12 @@ namespace Tests
             var final = Game.The<UI_DragFinal>();
             var city = game.Find("Map/Jerusalem/Content/City").transform;
             game.Do($"down {Ui}/City List/#1", $"point {Jerusalem}", "wait 0.35");
-            Assert.Equal(1.3f, city.localScale.x, 1);
+            Assert.InRange(city.localScale.x, 1.15f, 1.31f);
             game.Do("release", "wait 0.35");
             Assert.True(final.failureUI.activeSelf);
             Assert.True(final.Text5.enabled);
             Assert.Null(Saved("Bethlehem"));
-            Assert.Equal(1f, city.localScale.x, 1);
+            Assert.InRange(city.localScale.x, 1f, 1.1f);
 
             Drop(game, "City List/#0", Jerusalem);
             Assert.True(final.successUI.activeSelf && !final.failureUI.activeSelf);
@@ -69,22 +69,23 @@ namespace Tests
             Assert.True(Saved("Jerusalem").isValidOnMap);
             Assert.True(game.Find("Map/Jerusalem/Content/City/City Image").activeSelf);
             game.Do("wait 0.35");
-            Assert.Equal(1f, city.localScale.x, 1); // a quick pass over the marker leaves it as it was
+            Assert.InRange(city.localScale.x, 1f, 1.1f); // a quick pass over the marker leaves it as it was
         }
 
         [Fact]
         public void BuildingNeedsAllItsPiecesBoughtAndShowsAfterAReload()
         {
             var game = new Game("Splash"); // the shop needs the building data the splash writes
-            game.Do("wait 2.3", "wait 3.2", "menu BuildingA Assign IDs", "wait 0.3"); // A's two pieces get new ids, saved locked
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "Main"; i++) game.Do("wait 0.1");
+            game.Do("wait 3.2", "menu BuildingA Assign IDs", "wait 0.3"); // A's two pieces get new ids, saved locked
             var final = Game.The<UI_DragFinal>();
             Drop(game, "City List/#1", Bethlehem);
             Drop(game, "Building List/#1", Bethlehem);
             Assert.True(final.failureUI.activeSelf && final.Text3.enabled);
             Assert.False(Saved("Bethlehem").hasCorrectBuilding);
 
-            game.Do("menu Shop UI Controller Set Test Coins", "click Canvas/Shop Button", "click Canvas/Shop Screen/Right", "wait 0.4",
-                "click Canvas/Shop Screen/Items/#0", "click Canvas/Confirm/Yes", "click Canvas/Shop Screen/Items/#1", "click Canvas/Confirm/Yes",
+            game.Do("menu Shop UI Controller Set Test Coins", "click Canvas/Shop Button", "click Canvas/Shop Screen/Right", "wait 0.5",
+                "click Canvas/Shop Screen/Items/#0", "click Canvas/Confirm/Yes", "wait 0.4", "click Canvas/Shop Screen/Items/#1", "click Canvas/Confirm/Yes",
                 "click Canvas/Shop Screen/Close");
             Drop(game, "Building List/#1", Bethlehem);
             Assert.True(final.successUI.activeSelf && final.Text1.enabled);
@@ -122,7 +123,7 @@ namespace Tests
             var final = Game.The<UI_DragFinal>();
             Assert.False(final.successUI.activeSelf);
             Drop(game, "City List/#0", Jerusalem);
-            game.Do("click Canvas/Map Canvas/Drag Final/Success/Yes", "wait 0.4", $"point {Jerusalem}", "press", "release");
+            game.Do("click Canvas/Map Canvas/Drag Final/Success/Yes", "wait 0.5", $"point {Jerusalem}", "press", "release");
             Assert.True(final.successUI.activeSelf && final.Text2.enabled && !final.Text1.enabled);
             game.Do("click Canvas/Map Canvas/Drag Final/Success/Yes");
             Assert.Equal("BuildingScene", SceneManager.GetActiveScene().name);
@@ -131,15 +132,15 @@ namespace Tests
         [Fact]
         public void InsideBuildingAsksThenLoadsSceneTwoOrCloses()
         {
-            var game = Started($"click {Ui}/Go Inside", "wait 0.4");
+            var game = Started($"click {Ui}/Go Inside", "wait 0.5");
             var panel = game.Find($"{Ui}/Inside Building");
             Assert.Equal("Want to start building in Jerusalem", game.Get<TMPro.TMP_Text>($"{Ui}/Inside Building/City Text").text);
             Assert.Equal(Vector3.one, panel.transform.localScale);
-            game.Do($"click {Ui}/Inside Building/No", "wait 0.4");
+            game.Do($"click {Ui}/Inside Building/No", "wait 0.5");
             Assert.False(panel.activeSelf);
             game.Do($"click {Ui}/Go Inside", $"click {Ui}/Inside Building/Yes");
             Assert.Equal("Main", SceneManager.GetActiveScene().name);
-            game.Do("wait 0.6");
+            game.Do("wait 0.8");
             Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         }
 

@@ -18,6 +18,9 @@ namespace Tests
     {
         public string Data { get; }
 
+        // The runner holds pool threads while a test runs; Task.Delay's timers need a free one to fire on time.
+        static Game() => System.Threading.ThreadPool.SetMinThreads(8, 8);
+
         /// <summary>Starts SCENE on a new save folder, or on the given one (a later run).</summary>
         public Game(string scene, string data = null)
         {

@@ -26,6 +26,7 @@ namespace Learning
         private Ray _lastRay;
         private bool _hasRay;
         private BuildingElement _currentBuildingElement;
+        private Action<InputAction.CallbackContext> _onScreenPoint, _onLeftClick;
 
         public static BuildingTempleController Instance { get; set; }
         public Vector2 ScreenPosition { get; set; }
@@ -62,9 +63,9 @@ namespace Learning
 
         private void Start()
         {
-            // Subscribed in Start, never removed; the static event keeps this handler and this
-            // object alive after the scene unloads.
-            InputController.screenPointEvent += ctx =>
+            // Subscribed in Start and removed in OnDestroy, so the static event lets go of this
+            // object when the scene unloads.
+            InputController.screenPointEvent += _onScreenPoint = ctx =>
             {
                 if (ctx.phase == InputActionPhase.Performed)
                 {
@@ -100,7 +101,7 @@ namespace Learning
 
             // Started, performed and canceled all arrive here; the button value is what separates
             // press from release.
-            InputController.screenLeftClickEvent += ctx =>
+            InputController.screenLeftClickEvent += _onLeftClick = ctx =>
             {
                 isHoldingLeftClick = ctx.ReadValueAsButton();
 
@@ -155,6 +156,12 @@ namespace Learning
                 dragImg.enabled = false;
                 this.GetCamera<BuildingCamera>().majorRotation = true;
             }
+        }
+
+        private void OnDestroy()
+        {
+            InputController.screenPointEvent -= _onScreenPoint;
+            InputController.screenLeftClickEvent -= _onLeftClick;
         }
 
         private void OnDrawGizmos()

@@ -113,9 +113,12 @@ namespace Host
                     var path = string.Join(" ", a.Skip(1).Take(a.Length - 3));
                     var go = Find(path);
                     var to = new Vector2(F(a[a.Length - 2]), F(a[a.Length - 1]));
+                    DeviceState.SetPointer(Centre(go));
+                    DeviceState.SetButton("left", true);
                     if (!UIDispatch.Drag(go, Centre(go), to, p => { DeviceState.SetPointer(p); PlayerLoop.Run(PlayerLoop.FrameTime); }))
                         Console.WriteLine($"cannot reach {path}: {UIDispatch.LastError}");
                     DeviceState.SetPointer(to);
+                    DeviceState.SetButton("left", false);
                     break;
                 }
                 case "slider":

@@ -47,7 +47,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write("Error", message);
         public static void LogException(Exception e) => Write("Error", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 
     public static class Application
@@ -68,7 +67,6 @@ namespace UnityEngine
             set { path = value; Directory.CreateDirectory(path); PlayerPrefs.Reload(); }
         }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
     }
 
@@ -94,14 +92,8 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0)
             => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f)
-            => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out float f) ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "")
-            => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out string s) ? s : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = JsonValue.Create(value);
-        public static void SetFloat(string key, float value) => Values[key] = JsonValue.Create(value);
         public static void SetString(string key, string value) => Values[key] = JsonValue.Create(value);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
@@ -140,12 +132,6 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), Options(prettyPrint));
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, Options(false));
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            var fresh = FromJson(json, target.GetType());
-            foreach (var f in target.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                if (json.Contains("\"" + f.Name + "\"")) f.SetValue(target, f.GetValue(fresh));
-        }
     }
 
     public static class Screen
@@ -210,7 +196,6 @@ namespace UnityEngine
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
         }
         public Material[] materials { get { Instance(); return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); instanced = true; } }
-        public Material sharedMaterial { get => m_Materials.FirstOrDefault(); set => material = value; }
         public Material[] sharedMaterials { get => m_Materials; set => m_Materials = value; }
         private void Instance()
         {
@@ -227,7 +212,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     public class Animator : Behaviour
@@ -236,7 +220,6 @@ namespace UnityEngine
         public string state { get; private set; } = "";
         public void CrossFade(string stateName, float normalizedTransitionDuration) => state = stateName;
         public void Play(string stateName) => state = stateName;
-        public void SetTrigger(string trigger) => state = trigger;
     }
 
     public class AudioClip : Object { public float length { get; set; } = 1f; }
@@ -244,10 +227,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; }
         public bool isPlaying { get; private set; }
         /// <summary>What was played, in order (clip names).</summary>
         public readonly List<string> played = new List<string>();
@@ -263,7 +244,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public int playCount { get; private set; }
         public void Play() => Play(true);
         public void Play(bool withChildren)
@@ -312,6 +292,5 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine.EventSystems
         public int depth;
         /// <summary>Place in the sorted result list (0 is the topmost).</summary>
         public float index;
-        public bool isValid => gameObject != null;
         public void Clear() => this = default;
     }
 

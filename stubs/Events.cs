@@ -24,7 +24,6 @@ namespace UnityEngine.Events
 
         /// <summary>Removes the listeners added from code; the persistent (editor-wired) ones stay.</summary>
         public void RemoveAllListeners() => runtime.Clear();
-        public int GetPersistentEventCount() => persistent.Count;
 
         /// <summary>Every call in order, persistent first; a snapshot, so changes during Invoke wait for the next one.</summary>
         private protected Delegate[] Calls()
@@ -40,7 +39,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.RemoveAll(d => d.Equals(call));
         /// <summary>Host-facing: a call wired in the scene (the editor's persistent listener).</summary>
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
 
@@ -54,7 +52,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.RemoveAll(d => d.Equals(call));
         /// <summary>Host-facing: a dynamic call wired in the scene (gets the event's argument).</summary>
         public void AddPersistentListener(UnityAction<T0> call) => persistent.Add(call);
         /// <summary>Host-facing: a wired call that takes no argument.</summary>
@@ -74,7 +71,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => runtime.RemoveAll(d => d.Equals(call));
         /// <summary>Host-facing: a dynamic call wired in the scene (gets the event's arguments).</summary>
         public void AddPersistentListener(UnityAction<T0, T1> call) => persistent.Add(call);
         /// <summary>Host-facing: a wired call that takes no argument.</summary>

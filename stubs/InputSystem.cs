@@ -61,7 +61,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public InputActionMap actionMap { get; internal set; }
-        public IReadOnlyList<InputBinding> bindings => _bindings;
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public bool enabled => phase != InputActionPhase.Disabled;
         public bool inProgress => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
@@ -204,7 +203,6 @@ namespace UnityEngine.InputSystem
 
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(_value, action);
             public bool ReadValueAsButton() => Magnitude(_value) >= 0.5f;
-            public object ReadValueAsObject() => _value;
 
             public override string ToString() => $"{{ action={action} phase={phase} value={_value} }}";
         }
@@ -227,14 +225,6 @@ namespace UnityEngine.InputSystem
             return action;
         }
 
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            var found = _actions.Find(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
-            if (found == null && throwIfNotFound)
-                throw new ArgumentException($"No action '{actionNameOrId}' in map '{name}'", nameof(actionNameOrId));
-            return found;
-        }
-
         public void Enable() { foreach (var a in _actions) a.Enable(); }
         public void Disable() { foreach (var a in _actions) a.Disable(); }
 
@@ -245,7 +235,6 @@ namespace UnityEngine.InputSystem
     {
         public string name { get; internal set; }
         public string path { get; internal set; }
-        public abstract object ReadValueAsObject();
         public override string ToString() => path;
     }
 
@@ -253,7 +242,6 @@ namespace UnityEngine.InputSystem
     {
         public abstract TValue ReadValue();
         public TValue value => ReadValue();
-        public override object ReadValueAsObject() => ReadValue();
     }
 
     public abstract class InputDevice
@@ -311,7 +299,6 @@ namespace UnityEngine.InputSystem
         private static readonly List<InputAction> enabledActions = new List<InputAction>();
         private static readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
         private static readonly HashSet<string> pressedThisFrame = new HashSet<string>();
-        private static readonly HashSet<string> releasedThisFrame = new HashSet<string>();
         private static readonly Dictionary<char, bool> keys = new Dictionary<char, bool>();
         private static readonly List<Touch> touches = new List<Touch>();
         private static bool hooked;
@@ -348,7 +335,7 @@ namespace UnityEngine.InputSystem
             }
             if (IsDown(button) == down) return;
             buttons[button] = down;
-            (down ? pressedThisFrame : releasedThisFrame).Add(button);
+            if (down) pressedThisFrame.Add(button);
             Send(down ? 1f : 0f, paths);
         }
 
@@ -411,14 +398,12 @@ namespace UnityEngine.InputSystem
             keys.Clear();
             touches.Clear();
             pressedThisFrame.Clear();
-            releasedThisFrame.Clear();
             PointerPosition = PointerDelta = ScrollThisFrame = Move = Vector2.zero;
         }
 
         public static bool IsDown(string button) => buttons.TryGetValue(button, out var d) && d;
         public static bool IsKeyDown(char key) => keys.TryGetValue(char.ToLowerInvariant(key), out var d) && d;
         public static bool WasPressedThisFrame(string button) => pressedThisFrame.Contains(button);
-        public static bool WasReleasedThisFrame(string button) => releasedThisFrame.Contains(button);
         public static int TouchCount => touches.Count;
         public static Touch GetTouch(int index)
         {
@@ -451,7 +436,6 @@ namespace UnityEngine.InputSystem
             PointerDelta = Vector2.zero;
             ScrollThisFrame = Vector2.zero;
             pressedThisFrame.Clear();
-            releasedThisFrame.Clear();
             for (int i = 0; i < touches.Count; i++)
             {
                 var t = touches[i];
@@ -479,6 +463,5 @@ namespace UnityEngine.InputSystem.Controls
         public override float ReadValue() => isPressed ? 1f : 0f;
         public bool isPressed => DeviceState.IsDown(button);
         public bool wasPressedThisFrame => DeviceState.WasPressedThisFrame(button);
-        public bool wasReleasedThisFrame => DeviceState.WasReleasedThisFrame(button);
     }
 }

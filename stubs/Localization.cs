@@ -3,7 +3,7 @@
 // run outside Unity. The host registers the project's locales, in the project's order, with
 // LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale("en")) (or
 // Locales.Add). SelectedLocale is the one set last; before any is set it reads as the first
-// available locale (null when there is none). Setting it raises SelectedLocaleChanged.
+// available locale (null when there is none).
 using System;
 using System.Collections.Generic;
 
@@ -48,18 +48,14 @@ namespace UnityEngine.Localization.Settings
     public interface ILocalesProvider
     {
         List<Locale> Locales { get; }
-        Locale GetLocale(string code);
         void AddLocale(Locale locale);
-        bool RemoveLocale(Locale locale);
     }
 
     public class LocalesProvider : ILocalesProvider
     {
         public List<Locale> Locales { get; } = new List<Locale>();
 
-        public Locale GetLocale(string code) => Locales.Find(l => l != null && l.Identifier.Code == code);
         public void AddLocale(Locale locale) { if (!Locales.Contains(locale)) Locales.Add(locale); }
-        public bool RemoveLocale(Locale locale) => Locales.Remove(locale);
     }
 
     public static class LocalizationSettings
@@ -69,8 +65,6 @@ namespace UnityEngine.Localization.Settings
 
         public static ILocalesProvider AvailableLocales => available;
 
-        public static event Action<Locale> SelectedLocaleChanged;
-
         public static Locale SelectedLocale
         {
             get
@@ -78,12 +72,7 @@ namespace UnityEngine.Localization.Settings
                 if (selected == null && available.Locales.Count > 0) selected = available.Locales[0];
                 return selected;
             }
-            set
-            {
-                if (ReferenceEquals(selected, value)) return;
-                selected = value;
-                SelectedLocaleChanged?.Invoke(value);
-            }
+            set => selected = value;
         }
     }
 }

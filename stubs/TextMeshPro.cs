@@ -15,11 +15,9 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = "";
         [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected float m_fontSize = 36f;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public TMP_FontAsset font { get => m_fontAsset; set => m_fontAsset = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
     }
 
     /// <summary>A text on a canvas.</summary>
@@ -29,7 +27,7 @@ namespace TMPro
     public class TextMeshPro : TMP_Text { }
 
     /// <summary>
-    /// value picks one of options and the caption shows its text. With a placeholder set, value
+    /// value picks one of options. With a placeholder set, value
     /// may also be -1 (nothing chosen: the placeholder shows); without one it stays within the
     /// options.
     /// </summary>
@@ -50,19 +48,15 @@ namespace TMPro
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
-        [SerializeField] private TMP_Text m_CaptionText;
         [SerializeField] private Graphic m_Placeholder;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public TMP_Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; RefreshShownValue(); } }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
-
-        public void SetValueWithoutNotify(int input) => Set(input, false);
 
         /// <summary>Nothing happens for the current value or with no options; else clamped.</summary>
         private void Set(int input, bool sendCallback)
@@ -73,11 +67,8 @@ namespace TMPro
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
         }
 
-        public void RefreshShownValue()
+        private void RefreshShownValue()
         {
-            if (m_CaptionText)
-                m_CaptionText.text = m_Options.Count > 0 && m_Value >= 0
-                    ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
             if (m_Placeholder) m_Placeholder.enabled = m_Options.Count == 0 || m_Value == -1;
         }
     }

@@ -49,8 +49,6 @@ namespace UnityEngine
             var local = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(local.x, _localScale.x), Div(local.y, _localScale.y), Div(local.z, _localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -72,17 +70,6 @@ namespace UnityEngine
             PlayerLoop.Reparented(gameObject, wasActive);
         }
 
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
-
         public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
@@ -91,8 +78,6 @@ namespace UnityEngine
             _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -114,7 +99,6 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void Translate(Vector3 translation) => _localPosition += _localRotation * translation;
     }
 
     /// <summary>
@@ -123,7 +107,6 @@ namespace UnityEngine
     /// </summary>
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
@@ -135,7 +118,6 @@ namespace UnityEngine
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
         public Vector2 offsetMin
         {
@@ -166,15 +148,6 @@ namespace UnityEngine
                 if (parent is RectTransform p) size += Vector2.Scale(p.rect.size, _anchorMax - _anchorMin);
                 return new Rect(-size.x * pivot.x, -size.y * pivot.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentSize = parent is RectTransform p ? p.rect.size : Vector2.zero;
-            var s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size - parentSize.x * (_anchorMax.x - _anchorMin.x);
-            else s.y = size - parentSize.y * (_anchorMax.y - _anchorMin.y);
-            sizeDelta = s;
         }
 
         /// <summary>The screen rectangle this object covers (its world x,y are screen pixels).</summary>

@@ -47,21 +47,13 @@ namespace UnityEngine.UI
         public Type type { get => m_Type; set => m_Type = value; }
         public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-
-        /// <summary>Sizes the rect to the sprite's pixel size.</summary>
-        public void SetNativeSize()
-        {
-            if (m_Sprite != null) rectTransform.sizeDelta = m_Sprite.rect.size;
-        }
     }
 
     /// <summary>The legacy UI text.</summary>
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_FontSize = 14;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
     }
 
     /// <summary>Clips the raycasts of the objects under it to its rect.</summary>
@@ -175,31 +167,22 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
-        public float value { get => m_WholeNumbers ? MathF.Round(m_Value) : m_Value; set => Set(value, true); }
+        public float value { get => m_Value; set => Set(value, true); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
 
         private void Set(float input, bool sendCallback)
         {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = MathF.Round(v);
+            float v = Mathf.Clamp01(input);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);
         }
     }
 
-    /// <summary>The legacy dropdown: value picks one of options; the caption shows its text.</summary>
+    /// <summary>The legacy dropdown: value picks one of options.</summary>
     public class Dropdown : Selectable
     {
         [Serializable]
@@ -217,35 +200,20 @@ namespace UnityEngine.UI
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
-        [SerializeField] private Text m_CaptionText;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
+        public List<OptionData> options { get => m_Options; set => m_Options = value; }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
-
-        public void SetValueWithoutNotify(int input) => Set(input, false);
 
         /// <summary>Nothing happens for the current value or with no options; else clamped to the options.</summary>
         private void Set(int input, bool sendCallback)
         {
             if (input == m_Value || m_Options.Count == 0) return;
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
-            RefreshShownValue();
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
-        }
-
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-
-        public void RefreshShownValue()
-        {
-            if (m_CaptionText == null) return;
-            m_CaptionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
         }
     }
 

@@ -79,35 +79,9 @@ namespace Host
                     for (int i = 0; i < points.Length; i++) points[i] = new Vector2(F(a[1 + 2 * i]), F(a[2 + 2 * i]));
                     DeviceState.SetTouches(points);
                     break;
-                case "click":
-                {
-                    var go = Find(Rest(line, 1));
-                    var at = Centre(go);
-                    DeviceState.SetPointer(at);
-                    DeviceState.SetButton("left", true);
-                    bool reached = UIDispatch.Click(go, at);
-                    DeviceState.SetButton("left", false);
-                    if (!reached) Console.WriteLine($"cannot reach {Rest(line, 1)}: {UIDispatch.LastError}");
-                    break;
-                }
-                case "down":
-                {
-                    var go = Find(Rest(line, 1));
-                    var at = Centre(go);
-                    DeviceState.SetPointer(at);
-                    DeviceState.SetButton("left", true);
-                    if (!UIDispatch.PointerDown(go, at)) Console.WriteLine($"cannot reach {Rest(line, 1)}: {UIDispatch.LastError}");
-                    break;
-                }
-                case "up":
-                {
-                    var go = Find(Rest(line, 1));
-                    var at = Centre(go);
-                    DeviceState.SetPointer(at);
-                    DeviceState.SetButton("left", false);
-                    if (!UIDispatch.PointerUp(go, at)) Console.WriteLine($"cannot reach {Rest(line, 1)}: {UIDispatch.LastError}");
-                    break;
-                }
+                case "click": Tap(Rest(line, 1), true, UIDispatch.Click, false); break;
+                case "down": Tap(Rest(line, 1), true, UIDispatch.PointerDown, true); break;
+                case "up": Tap(Rest(line, 1), false, UIDispatch.PointerUp, false); break;
                 case "drag":
                 {
                     var path = string.Join(" ", a.Skip(1).Take(a.Length - 3));
@@ -144,6 +118,18 @@ namespace Host
             }
             PlayerLoop.Run(PlayerLoop.FrameTime);
             return true;
+        }
+
+        /// <summary>The pointer moves to PATH's centre, the left button goes down (or up), the event system sends the event.</summary>
+        private static void Tap(string path, bool down, Func<GameObject, Vector2, bool> send, bool held)
+        {
+            var go = Find(path);
+            var at = Centre(go);
+            DeviceState.SetPointer(at);
+            DeviceState.SetButton("left", down);
+            bool reached = send(go, at);
+            if (down && !held) DeviceState.SetButton("left", false);
+            if (!reached) Console.WriteLine($"cannot reach {path}: {UIDispatch.LastError}");
         }
 
         private static Vector2 Pointer() => DeviceState.PointerPosition;

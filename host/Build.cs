@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -72,6 +73,13 @@ namespace Host
             }
             if (type.IsEnum && value is int e) return Enum.ToObject(type, e);
             return System.Convert.ChangeType(value, type);
+        }
+
+        public static TextMeshProUGUI Text(string name, Transform parent, float x, float y, string text, float w = 200, float h = 40)
+        {
+            var t = Add<TextMeshProUGUI>(name, parent, x, y, w, h);
+            t.text = text;
+            return t;
         }
 
         public static Button Wire(Button button, UnityAction action) { button.onClick.AddPersistentListener(action); return button; }

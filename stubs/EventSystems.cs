@@ -1,12 +1,12 @@
-// Stand-in for Unity's UnityEngine.EventSystems (EventSystem, pointer event data, the handler
-// interfaces, ExecuteEvents, EventTrigger): own plain code so the project's scripts run outside
+// Stand-in for Unity's UnityEngine.EventSystems (pointer event data, the handler interfaces,
+// ExecuteEvents, EventTrigger): own plain code so the project's scripts run outside
 // Unity.
 //
 // Host-facing dispatch: the static class UIDispatch plays the input module. It sends a tap or a
 // drag to a UI object as Unity's pointer input module does: pointer down goes up the parents to
 // the first object that handles it (else to the click handler), pointer up goes to that pressed
 // object, click only when the release is over the same click handler, a drag goes to the drag
-// handler, then drop to the object under the end point and end drag. Each call returns false when
+// handler, then end drag. Each call returns false when
 // the target cannot be reached (inactive, or a CanvasGroup above it does not block raycasts) or,
 // for a tap, when the control it lands on is a Selectable that is not interactable; the one-line
 // reason is then in UIDispatch.LastError (the calls don't log it themselves). They don't move the
@@ -24,64 +24,14 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public int pointerId { get; set; } = -1;
-        public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public bool eligibleForClick { get; set; }
-        public bool dragging { get; set; }
-        public int clickCount { get; set; }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-        public Vector2 screenPosition;
-        /// <summary>Place in the draw order: higher draws on top.</summary>
-        public int depth;
-        /// <summary>Place in the sorted result list (0 is the topmost).</summary>
-        public float index;
-        public void Clear() => this = default;
-    }
-
-    /// <summary>One per scene, as in Unity; current is the enabled one.</summary>
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get; set; }
-
-        protected override void OnEnable() { if (current == null) current = this; }
-        protected override void OnDisable() { if (current == this) current = null; }
-
-        /// <summary>True when a UI raycast at the pointer hits something.</summary>
-        public bool IsPointerOverGameObject() => UIDispatch.RaycastAt(InputSystem.DeviceState.PointerPosition) != null;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
-
-        /// <summary>Every UI object under eventData.position, topmost first.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            raycastResults.AddRange(UIDispatch.HitsAt(eventData.position));
-        }
+        internal GameObject pointerPress, pointerDrag;
+        internal bool eligibleForClick, dragging;
     }
 
     public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
@@ -95,7 +45,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData)e);
         public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData)e);
         public static EventFunction<IEndDragHandler> endDragHandler => (h, e) => h.OnEndDrag((PointerEventData)e);
-        public static EventFunction<IDropHandler> dropHandler => (h, e) => h.OnDrop((PointerEventData)e);
 
         private static List<T> Handlers<T>(GameObject go)
         {
@@ -137,19 +86,18 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, BeginDrag = 13, EndDrag = 14
+        PointerDown = 2, PointerUp = 3
     }
 
     /// <summary>Receives every pointer event it knows and runs the entries with that eventID.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
 
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID = EventTriggerType.PointerDown;
             public TriggerEvent callback = new TriggerEvent();
         }
 
@@ -169,11 +117,6 @@ namespace UnityEngine.EventSystems
 
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
-        public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
-        public virtual void OnDrop(PointerEventData eventData) => Execute(EventTriggerType.Drop, eventData);
     }
 
     /// <summary>
@@ -209,17 +152,6 @@ namespace UnityEngine.EventSystems
             foreach (var go in PlayerLoop.Ordered())
                 if (IsHit(go, screen)) hit = go;
             return hit;
-        }
-
-        /// <summary>Every UI object under the point, topmost first.</summary>
-        public static List<RaycastResult> HitsAt(Vector2 screen)
-        {
-            var hits = new List<RaycastResult>();
-            var order = PlayerLoop.Ordered();
-            for (int i = order.Count - 1; i >= 0; i--)
-                if (IsHit(order[i], screen))
-                    hits.Add(new RaycastResult { gameObject = order[i], screenPosition = screen, depth = i, index = hits.Count });
-            return hits;
         }
 
         /// <summary>A Graphic that is a raycast target, inside its rect and any RectMask2D above it, and reached.</summary>
@@ -262,19 +194,12 @@ namespace UnityEngine.EventSystems
             return false;
         }
 
-        private static RaycastResult Result(GameObject go, Vector2 pos) => new RaycastResult { gameObject = go, screenPosition = pos };
-
         /// <summary>Presses on target at pos: pointer down as Unity's input module sends it.</summary>
         public static bool PointerDown(GameObject target, Vector2 pos)
         {
             if (pressed != null) Release(pos, null);
             if (!Check(target)) return false;
-            var e = new PointerEventData(EventSystem.current)
-            {
-                position = pos, pressPosition = pos, eligibleForClick = true, clickCount = 1,
-                pointerEnter = target, rawPointerPress = target,
-                pointerCurrentRaycast = Result(target, pos), pointerPressRaycast = Result(target, pos),
-            };
+            var e = new PointerEventData { position = pos, eligibleForClick = true };
             pressed = e;
             var press = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
             if (press == null) press = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -292,7 +217,7 @@ namespace UnityEngine.EventSystems
             if (pressed == null)
             {
                 if (!reached) return false;
-                var e = new PointerEventData(EventSystem.current) { position = pos, pressPosition = pos, pointerCurrentRaycast = Result(target, pos) };
+                var e = new PointerEventData { position = pos };
                 ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerUpHandler);
                 return true;
             }
@@ -324,7 +249,7 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Presses on target at from, begins a drag there, moves in DragSteps steps to
         /// `to` (afterStep, if given, runs after each step with the point), then releases at to:
-        /// pointer up, drop on the object under `to`, end drag.</summary>
+        /// pointer up, end drag.</summary>
         public static bool Drag(GameObject target, Vector2 from, Vector2 to, Action<Vector2> afterStep = null)
         {
             PointerDown(target, from);
@@ -340,13 +265,11 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
                     e.eligibleForClick = false;
                     e.pointerPress = null;
-                    e.rawPointerPress = null;
                 }
             }
             for (int i = 1; i <= DragSteps; i++)
             {
                 var p = Vector2.Lerp(from, to, i / (float)DragSteps);
-                e.delta = p - e.position;
                 e.position = p;
                 if (e.dragging && e.pointerDrag != null) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.dragHandler);
                 afterStep?.Invoke(p);
@@ -360,18 +283,13 @@ namespace UnityEngine.EventSystems
         {
             var e = pressed;
             pressed = null;
-            e.delta = pos - e.position;
             e.position = pos;
-            e.pointerCurrentRaycast = Result(over, pos);
             ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
             var click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             if (e.pointerPress != null && e.pointerPress == click && e.eligibleForClick)
                 ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerClickHandler);
-            else if (e.dragging && e.pointerDrag != null)
-                ExecuteEvents.ExecuteHierarchy(over, e, ExecuteEvents.dropHandler);
             e.eligibleForClick = false;
             e.pointerPress = null;
-            e.rawPointerPress = null;
             if (e.dragging && e.pointerDrag != null) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.endDragHandler);
             e.dragging = false;
             e.pointerDrag = null;

@@ -50,10 +50,10 @@ namespace Host
 
             var cityUI = Build.Prefab("City UI").AddComponent<CityUI>();
             cityUI.cityImg = cityUI.gameObject.AddComponent<Image>();
-            cityUI.cityNameText = MapText("Name", cityUI.transform, 0, -40, "");
+            cityUI.cityNameText = Build.Text("Name", cityUI.transform, 0, -40, "");
             var buildingUI = Build.Prefab("Building UI").AddComponent<BuildingUI>();
             buildingUI.buildingImg = buildingUI.gameObject.AddComponent<Image>();
-            buildingUI.buildingNameText = MapText("Name", buildingUI.transform, 0, -40, "");
+            buildingUI.buildingNameText = Build.Text("Name", buildingUI.transform, 0, -40, "");
 
             var ui = Build.Add<MapUIController>("Map UI Controller");
             Build.Set(ui, "_mapCanvas", mapCanvas);
@@ -63,7 +63,7 @@ namespace Host
             Build.Set(ui, "_buildingUIPrefab", buildingUI);
             ui.dragImg = Build.Add<Image>("Drag Image", mapCanvas.transform);
             ui.dragImg.raycastTarget = false;
-            ui.dragText = MapText("Drag Text", mapCanvas.transform, 0, 0, "");
+            ui.dragText = Build.Text("Drag Text", mapCanvas.transform, 0, 0, "");
             ui.dragText.raycastTarget = false;
             ui.blackImgAnimator = black.gameObject.AddComponent<Animator>();
 
@@ -85,7 +85,7 @@ namespace Host
             inside.gameObject.AddComponent<Image>().sprite = Build.Art("Inside Building Panel");
             inside.gameObject.AddComponent<UI_Scale>();
             inside.transform.localScale = Vector3.zero;
-            inside.cityNameText = MapText("City Text", inside.transform, 0, 60, "");
+            inside.cityNameText = Build.Text("City Text", inside.transform, 0, 60, "");
             inside.yesBtn = Build.Button("Yes", inside.transform, -100, -100);
             inside.noBtn = Build.Button("No", inside.transform, 100, -100);
             inside.buildingMechanicsSceneIndex = 2;
@@ -168,13 +168,6 @@ namespace Host
             var t = Build.Add<RTLTextMeshPro>(name, parent, 0, 40, 460, 120);
             t.text = text;
             t.enabled = false;
-            return t;
-        }
-
-        private static TMP_Text MapText(string name, Transform parent, float x, float y, string text)
-        {
-            var t = Build.Add<TextMeshProUGUI>(name, parent, x, y, 200, 40);
-            t.text = text;
             return t;
         }
     }

@@ -24,7 +24,7 @@ namespace Host
 
             var building = Build.Add<Image>("Building", screen.transform, 0, 150, 300, 300);
             building.gameObject.AddComponent<Animator>();
-            var coins = Text("Coins", screen.transform, 380, 300, "0");
+            var coins = Build.Text("Coins", screen.transform, 380, 300, "0");
             var items = Build.Add<GridLayoutGroup>("Items", screen.transform, 0, -130, 1000, 140);
             items.cellSize = new Vector2(120, 120);
             items.spacing = new Vector2(20, 0);
@@ -51,7 +51,7 @@ namespace Host
             ui.leftBtn = Build.Button("Left", screen.transform, -400, 150);
             ui.rightBtn = Build.Button("Right", screen.transform, 400, 150);
             ui.purchaseScreen = purchase;
-            ui.purchaseScreenText = Text("Text", purchase.transform, 0, 40, "");
+            ui.purchaseScreenText = Build.Text("Text", purchase.transform, 0, 40, "");
             ui.confirmUI = confirmUI;
             ui.shopScreen = screen;
             ui.BuildingItemForGift = ShopItems[0].GetBuildingItemsAll()[0];
@@ -80,7 +80,7 @@ namespace Host
             var hebrew = Build.Add<RTLTextMeshPro>("Hebrew Text", canvas, 0, 300, 400, 60);
             hebrew.text = "שלום (עולם) 123";
             hebrew.gameObject.AddComponent<UI_RTLFix>();
-            Text("Label", canvas, 0, -330, "Learning Game").gameObject.AddComponent<Billboard>();
+            Build.Text("Label", canvas, 0, -330, "Learning Game").gameObject.AddComponent<Billboard>();
         }
 
         /// <summary>The project's locales, in its order: English, French, Hebrew.</summary>
@@ -107,8 +107,8 @@ namespace Host
             var remaining = Build.Add<RemainingShopItems>("Remaining", prefab.transform, 0, -45, 80, 30);
             remaining.bacgkround = remaining.gameObject.AddComponent<Image>();
             remaining.bacgkround.sprite = Build.Art("Remaining Background");
-            remaining.remainingItemsText = Text("Remaining Text", remaining.transform, -15, 0, "0");
-            remaining.exactItemsText = Text("Exact Text", remaining.transform, 15, 0, "/3");
+            remaining.remainingItemsText = Build.Text("Remaining Text", remaining.transform, -15, 0, "0");
+            remaining.exactItemsText = Build.Text("Exact Text", remaining.transform, 15, 0, "/3");
             ui.remainingShopItems = remaining;
             return ui;
         }
@@ -119,13 +119,6 @@ namespace Host
             popup.gameObject.AddComponent<Image>().sprite = Build.Art(name);
             popup.gameObject.SetActive(false);
             return popup;
-        }
-
-        private static TMP_Text Text(string name, Transform parent, float x, float y, string text)
-        {
-            var t = Build.Add<TextMeshProUGUI>(name, parent, x, y, 200, 40);
-            t.text = text;
-            return t;
         }
     }
 }

@@ -40,12 +40,12 @@ namespace Host
 
             var bar = Build.Obj("Bottom Bar", canvas.transform, 0, -300, 1280, 120);
             ui.bottomImages = new[] { MiniImage("Slot 1", bar.transform, -150, 0, "Empty Slot"), MiniImage("Slot 2", bar.transform, 0, 0, "Empty Slot"), MiniImage("Slot 3", bar.transform, 150, 0, "Empty Slot") };
-            ui.bottomCoinText = MiniText("Coins", bar.transform, 520, 0, "0");
+            ui.bottomCoinText = Build.Text("Coins", bar.transform, 520, 0, "0", 300, 60);
             var lives = Build.Obj("Lives", canvas.transform, -520, 310, 200, 60);
             ui.lives = new[] { MiniImage("Life 1", lives.transform, -60, 0, "Heart"), MiniImage("Life 2", lives.transform, 0, 0, "Heart"), MiniImage("Life 3", lives.transform, 60, 0, "Heart") };
 
             ui.winningScreen = MiniImage("Winning Screen", canvas.transform, 0, 0, "Well Done Panel", 600, 400).gameObject;
-            ui.coinText = MiniText("Coin Text", ui.winningScreen.transform, 0, -100, "+20");
+            ui.coinText = Build.Text("Coin Text", ui.winningScreen.transform, 0, -100, "+20", 300, 60);
             ui.winningScreen.SetActive(false);
             ui.losingScreen = MiniImage("Losing Screen", canvas.transform, 0, 0, "Try Again Panel", 600, 400).gameObject;
             ui.restartBtn = Build.Button("Restart", ui.losingScreen.transform, 0, -150);
@@ -127,17 +127,10 @@ namespace Host
             return image;
         }
 
-        static TextMeshProUGUI MiniText(string name, Transform parent, float x, float y, string text)
-        {
-            var t = Build.Add<TextMeshProUGUI>(name, parent, x, y, 300, 60);
-            t.text = text;
-            return t;
-        }
-
         static UI_Scale MiniPopup(string name, Transform parent, float x, float y, string question)
         {
             var panel = MiniImage(name, parent, x, y, name, 600, 400);
-            MiniText("Text", panel.transform, 0, 80, question);
+            Build.Text("Text", panel.transform, 0, 80, question, 300, 60);
             panel.gameObject.SetActive(false);
             return panel.gameObject.AddComponent<UI_Scale>();
         }

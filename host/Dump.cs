@@ -16,7 +16,8 @@ namespace Host
         public static void Scene()
         {
             Console.WriteLine($"scene {SceneManager.GetActiveScene().buildIndex} {SceneManager.GetActiveScene().name}"
-                + (RenderSettings.skybox != null ? $"; skybox {RenderSettings.skybox.name}" : "") + $"; timeScale {N(Time.timeScale)}");
+                + (RenderSettings.skybox != null ? $"; skybox {RenderSettings.skybox.name}" : "") + $"; timeScale {N(Time.timeScale)}"
+                + $"; targetFrameRate {Application.targetFrameRate}; vSyncCount {QualitySettings.vSyncCount}");
             foreach (var root in PlayerLoop.SceneObjects().Where(g => g.transform.parent == null).ToList())
                 Walk(root.transform, root.name);
         }

@@ -25,6 +25,7 @@ public class GameInput
             ScrollWheel = _map.AddAction("ScrollWheel", InputActionType.Value, "<Mouse>/scroll");
             MiddleClick = _map.AddAction("MiddleClick", InputActionType.PassThrough, "<Mouse>/middleButton");
             LeftClick = _map.AddAction("LeftClick", InputActionType.Button, "<Mouse>/leftButton");
+            LeftClick.AddBinding("<Touchscreen>/press");
         }
 
         public void Enable() => _map.Enable();

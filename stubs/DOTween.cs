@@ -1,11 +1,13 @@
-// Stand-in for DOTween (DG.Tweening: Transform.DOScale, Tween/Tweener, SetEase, OnComplete, Ease):
+// Stand-in for DOTween (DG.Tweening: Transform.DOScale, DOKill, Tween/Tweener, SetEase, OnComplete,
+// Ease):
 // own plain code so the project's scripts run outside Unity.
 // A tween runs from the frame it is made: once each frame, after Update and coroutines
 // (PlayerLoop.OnFrame), it advances by Time.deltaTime (scaled, as DOTween's default update). Its
 // start value is taken on its first step; each step sets the value to
 // start + (end - start) * ease(elapsed / duration); when elapsed reaches the duration the value is
 // the end value and the OnComplete callback runs. A tween whose target was destroyed stops
-// without completing. Several tweens on one target all run, in the order they were made.
+// without completing; so does one that DOKill stops. Several tweens on one target all run, in the
+// order they were made.
 // The default ease is OutQuad, as DOTween's.
 using System;
 using System.Collections.Generic;
@@ -15,7 +17,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InBack, OutBack, InOutBack }
+    public enum Ease { OutQuad, InBack, OutBack }
 
     public abstract class Tween
     {
@@ -57,24 +59,13 @@ namespace DG.Tweening
             const float s = 1.70158f;
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad:
-                    return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
                 case Ease.InBack: return t * t * ((s + 1f) * t - s);
                 case Ease.OutBack:
                 {
                     float u = t - 1f;
                     return u * u * ((s + 1f) * u + s) + 1f;
                 }
-                case Ease.InOutBack:
-                {
-                    float s2 = s * 1.525f, u = t * 2f;
-                    if (u < 1f) return 0.5f * (u * u * ((s2 + 1f) * u - s2));
-                    u -= 2f;
-                    return 0.5f * (u * u * ((s2 + 1f) * u + s2) + 2f);
-                }
-                default: return -t * (t - 2f); // OutQuad, Unset
+                default: return -t * (t - 2f); // OutQuad
             }
         }
     }
@@ -113,6 +104,14 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
+        /// <summary>Stops the live tweens of target where they are; returns how many.</summary>
+        internal static int Kill(UnityEngine.Object target)
+        {
+            var live = tweens.FindAll(t => !t.killed && t.Target == target);
+            foreach (var t in live) t.killed = true;
+            return live.Count;
+        }
+
         private static void Update()
         {
             float dt = Time.deltaTime;
@@ -131,15 +130,14 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
             => new ScaleTweener(target, endValue, duration);
 
-        public static Tweener DOScale(this Transform target, float endValue, float duration)
-            => new ScaleTweener(target, new Vector3(endValue, endValue, endValue), duration);
+        public static int DOKill(this Component target) => TweenRunner.Kill(target);
     }
 
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            if (t != null) t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            if (t != null) t.ease = ease;
             return t;
         }
 

@@ -10,7 +10,9 @@
 //   DeviceState.Scroll(float dy)                    one wheel step of dy
 //   DeviceState.SetMove(Vector2 v)                  the move keys (WASD / arrows), (0,0) = released
 //   DeviceState.SetKey(char key, bool down)         a keyboard key, e.g. 'c'
-//   DeviceState.SetTouches(Vector2[] points)        the fingers on the screen now (empty = none)
+//   DeviceState.SetTouches(Vector2[] points)        the fingers on the screen now (empty = none);
+//                                                   the first finger down presses "<Touchscreen>/press",
+//                                                   the last one up releases it
 //   DeviceState.Reset()                             everything released, no action enabled (no events)
 // A change fires, at once, the enabled InputActions bound to that control, as the Input System
 // does when it processes the event:
@@ -25,10 +27,11 @@
 // An exception thrown by a callback is logged and the other callbacks still run.
 // Bindings understood: "<Pointer>/position" "<Mouse>/position" (pointer), "<Pointer>/press"
 // "<Mouse>/press" "<Mouse>/leftButton" (left), "<Mouse>/middleButton", "<Mouse>/rightButton",
-// "<Mouse>/scroll", "<Keyboard>/move" (the move keys as one Vector2), "<Keyboard>/<letter>".
+// "<Mouse>/scroll", "<Touchscreen>/press", "<Keyboard>/move" (the move keys as one Vector2),
+// "<Keyboard>/<letter>".
 // Per-frame state (Pointer.current.delta: the pointer movement since the last frame,
 // wasPressedThisFrame, touch deltas) is cleared at the end of each frame (PlayerLoop.OnFrameEnd).
-// Touches are only the legacy Input's touches: they do not move the pointer or press its button.
+// Touches do not move the pointer or press its button.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
@@ -57,6 +60,8 @@ namespace UnityEngine.InputSystem
             this.type = type;
             if (!string.IsNullOrEmpty(binding)) _bindings.Add(new InputBinding(binding));
         }
+
+        public void AddBinding(string path) => _bindings.Add(new InputBinding(path));
 
         public string name { get; }
         public InputActionType type { get; }
@@ -371,6 +376,7 @@ namespace UnityEngine.InputSystem
         public static void SetTouches(Vector2[] points)
         {
             Hook();
+            bool wasTouching = touches.Count > 0;
             var next = new List<Touch>();
             int n = points?.Length ?? 0;
             for (int i = 0; i < n; i++)
@@ -387,6 +393,7 @@ namespace UnityEngine.InputSystem
             }
             touches.Clear();
             touches.AddRange(next);
+            if (wasTouching != n > 0) Send(n > 0 ? 1f : 0f, "<Touchscreen>/press");
         }
 
         /// <summary>Everything released and zeroed and every action forgotten (disabled), without events.</summary>

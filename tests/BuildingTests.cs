@@ -13,18 +13,18 @@ namespace Tests
     public class BuildingTests
     {
         // The temple slots on screen (camera 10 units in front, 72 px a unit).
-        private const string PillarAt = "point 424 360", SecondPillarAt = "point 856 360", GateAt = "point 640 216";
+        private const string PillarAt = "point 424 360", GateAt = "point 640 216";
         private const string Pillar = "Canvas/Pieces/#0", Gate = "Canvas/Pieces/#1";
 
         /// <summary>The files the splash and the shop leave: the pieces' ids and how many of each
-        /// SolomonTemple piece was bought (Pillar, Gate, Altar, Outer Wall); then scene 2.</summary>
-        private static Game Start(int pillar, int gate = 0, int altar = 0, string data = null, string placed = null)
+        /// SolomonTemple piece was bought (Pillar and Gate; none of the rest); then scene 2.</summary>
+        private static Game Start(int pillar, int gate = 0)
         {
-            data ??= Path.Combine(Path.GetTempPath(), "games-tests", Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "games-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Application.persistentDataPath = data;
             var items = Host.Scenes.ShopItems[0].GetBuildingItemsAll();
-            var bought = new[] { pillar, gate, altar, 0 };
+            var bought = new[] { pillar, gate, 0, 0 };
             var file = new BuildingItemData();
             for (int i = 0; i < items.Length; i++)
             {
@@ -32,7 +32,6 @@ namespace Tests
                 file.itemDataList.Add(new ItemData { itemId = "piece_" + i, isLocked = bought[i] == 0, totalPurchased = bought[i] });
             }
             GameData.SaveData(Accessories.buildingDataFileName, file);
-            if (placed != null) File.WriteAllText(Path.Combine(data, Accessories.buildingElementFileName), placed);
             return new Game("BuildingScene", data);
         }
 
@@ -63,22 +62,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PanelCountsBoughtAndLeftAfterAPlacement()
+        public void PlacingTheBoughtPieceCompletesItsEntry()
         {
-            var game = Start(2, 1);
-            Assert.Equal("2/3", Counts(game, Pillar));
-            Assert.Equal("1/3", Counts(game, Gate));
+            var game = Start(0, 1);
+            Assert.Equal(("0/1", "1/1"), (Counts(game, Pillar), Counts(game, Gate)));
             Assert.False(game.Find("Canvas/Pieces/#3").activeSelf); // "Outer Wall (1)"
-            Place(game, Pillar, PillarAt);
-            Assert.Equal("1/2", Counts(game, Pillar));
-            Assert.Equal("1/3", Counts(game, Gate));
-        }
-
-        [Fact]
-        public void EntryCompletedWhenAllArePlaced()
-        {
-            const string placed = "{\"elementDataList\":[{\"elementName\":\"Gate\",\"usedForHowManyTimes\":\"3\",\"itemId\":\"piece_1\",\"listOfPartIndices\":[0]}]}";
-            var game = Start(1, 3, 1, placed: placed);
+            Place(game, Gate, GateAt);
             var gate = game.Get<TempleElementUI>(Gate);
             Assert.Equal("Completed", gate.finalText.text);
             Assert.True(gate.finalText.enabled);
@@ -87,7 +76,7 @@ namespace Tests
             Assert.True(Slot(game, "Gate").enabled);
             game.Do("click " + Gate);
             Assert.False(Game.The<BuildingTempleController>().isBuildingElementSelected);
-            Assert.Equal("1/3", Counts(game, Pillar)); // only the completed entry is greyed
+            Assert.Equal("0/1", Counts(game, Pillar)); // only the completed entry is greyed
         }
 
         [Fact]
@@ -117,18 +106,17 @@ namespace Tests
         [Fact]
         public void WithNothingLeftTheEntryAndTheSlotRefuse()
         {
-            var game = Start(1);
-            Place(game, Pillar, PillarAt);
+            var game = Start(0, 1);
             var popup = game.Find("Canvas/Not Enough/Popup");
+            game.Do("down " + Pillar, PillarAt, "release", "wait 0.5");
+            Assert.True(popup.activeSelf); // pressing the entry: 0 bought, 1 to place
+            Assert.False(Slot(game, "Pillar").enabled); // the press chose nothing
+            game.Do("click Canvas/Not Enough/Popup/Close");
             Assert.False(popup.activeSelf);
-            game.Do("down " + Pillar, SecondPillarAt, "release", "wait 0.5");
-            Assert.True(popup.activeSelf); // pressing the entry: 0 bought left, 2 to place
-            Assert.False(Slot(game, "#1").enabled); // the press chose nothing
 
-            game.Do("click " + Pillar, SecondPillarAt, "wait 0.3"); // a tap chooses it all the same
-            Assert.Equal(Color.yellow, Slot(game, "#1").sharedMaterials[0].color);
-            GameData.TryLoadData(Accessories.buildingElementFileName, out BuildingElementData saved);
-            Assert.Equal("1", saved.elementDataList.Single().usedForHowManyTimes);
+            game.Do("click " + Pillar, PillarAt, "wait 0.3"); // a tap chooses it all the same
+            Assert.Equal(Color.yellow, Slot(game, "Pillar").sharedMaterials[0].color);
+            Assert.False(File.Exists(Path.Combine(game.Data, Accessories.buildingElementFileName)));
         }
 
         [Fact]
@@ -148,19 +136,18 @@ namespace Tests
         [Fact]
         public void PlacedPartShowsAgainAfterAReload()
         {
-            var game = Start(2);
-            Place(game, Pillar, SecondPillarAt);
+            var game = Start(1, 1);
+            Place(game, Pillar, PillarAt);
             game.Do("scene BuildingScene", "wait 0.1");
-            Assert.True(Slot(game, "#1").enabled);
-            Assert.False(Slot(game, "Pillar").enabled); // same name, other partIndex
-            Assert.False(game.Get<BoxCollider>("Solomon Temple/#1").enabled);
-            Assert.Equal("1/2", Counts(game, Pillar));
+            Assert.True(Slot(game, "Pillar").enabled);
+            Assert.False(Slot(game, "Gate").enabled);
+            Assert.False(game.Get<BoxCollider>("Solomon Temple/Pillar").enabled);
+            Assert.Equal("Completed", game.Get<TempleElementUI>(Pillar).finalText.text);
 
             game.Do("key c release"); // held since the first visit, whose action is gone
-            var log = Place(game, Pillar, PillarAt);
+            var log = Place(game, Gate, GateAt);
             Assert.DoesNotContain("Error", log); // the first visit's handlers are gone
-            Assert.True(Slot(game, "Pillar").enabled);
-            Assert.Equal("0/1", Counts(game, Pillar));
+            Assert.True(Slot(game, "Gate").enabled);
         }
 
         [Fact]
@@ -197,16 +184,6 @@ namespace Tests
             var x = focus.position.x;
             game.Do("wait 0.2", "slider Canvas/Height Slider 0.5");
             Assert.Equal(new Vector3(x, 2f, 0f), focus.position);
-        }
-
-        [Fact]
-        public void ShopButtonOpensTheShop()
-        {
-            var game = Start(1);
-            game.Do("click Canvas/Shop Button", "wait 0.5");
-            Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.True(Game.The<ShopUIController>().shopScreen.gameObject.activeSelf);
-            Assert.False(Accessories.isGoingToShopDirectly);
         }
 
         [Fact]

@@ -101,6 +101,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ResultPanelShowsWhenReopenedWhileItCloses()
+        {
+            var game = Started();
+            Drop(game, "City List/#1", Jerusalem);
+            game.Do("wait 0.35", $"click {Ui}/Drag Final/Failure/OK");
+            Drop(game, "City List/#1", Jerusalem);
+            game.Do("wait 0.35");
+            Assert.True(game.Find($"{Ui}/Drag Final").activeSelf);
+            Assert.Equal(Vector3.one, game.Find($"{Ui}/Drag Final").transform.localScale);
+        }
+
+        [Fact]
+        public void CityPinsTurnTowardTheCameraUprightUnlessFree()
+        {
+            var game = Started("point 700 400", "press", "point 700 500", "release"); // the camera goes 1 along x
+            var pin = game.Find("Map/Bethlehem/Content/City/Location").transform;
+            var look = Camera.main.transform.position - pin.position;
+            Assert.True(Vector3.Dot(new Vector3(look.x, 0, look.z).normalized, pin.forward) > 0.9999f);
+            Assert.Equal(Vector3.up, pin.up);
+            pin.GetComponent<Billboard>().lockYAxis = false;
+            game.Do("wait 0.1");
+            Assert.True(Vector3.Dot(look.normalized, pin.forward) > 0.9999f);
+        }
+
+        [Fact]
         public void BuildingsNeedAPlacedCityOfTheirTypeAndAMissSavesNothing()
         {
             var game = Started();
@@ -145,13 +170,17 @@ namespace Tests
         }
 
         [Fact]
-        public void LeftDragPansTheMapButNotWhileAnImageIsDraggedAndTheSliderZooms()
+        public void LeftDragAndOneFingerPanTheMapButNotWhileAnImageIsDraggedAndTheSliderZooms()
         {
             var game = Started("point 700 400", "press", "point 800 450", "release");
             var cam = game.Find("Map Camera").transform;
             Assert.Equal(new Vector3(0.5f, 10, -1), cam.position); // the map follows the pointer
             game.Do($"down {Ui}/City List/#0", "point 900 500", "wait 0.1", "release");
             Assert.Equal(new Vector3(0.5f, 10, -1), cam.position);
+            game.Do("touch 800 450", "touch 700 400", "touch");
+            Assert.Equal(new Vector3(0, 10, 0), cam.position);
+            game.Do("touch 300 450", "touch 200 400", "touch"); // the left third of the screen does not pan
+            Assert.Equal(new Vector3(0, 10, 0), cam.position);
             game.Do($"slider {Ui}/Zoom 1", "wait 0.1");
             Assert.Equal(15f, Camera.main.fieldOfView);
             game.Do($"slider {Ui}/Zoom 0.5");

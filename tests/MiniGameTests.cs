@@ -86,31 +86,23 @@ namespace Tests
         }
 
         [Fact]
-        public void ThreeWrongPicksLose()
-        {
-            var game = new Game("MiniGame");
-            var hearts = Enumerable.Range(1, 3).Select(i => game.Get<Image>($"Canvas/Lives/Life {i}")).ToArray();
-            Pick(game, Wrong[0], 0.6f);
-            Assert.Equal(new[] { false, false, true }, hearts.Select(h => h.color == Color.black));
-            Pick(game, Wrong[1], 0.6f);
-            Assert.False(game.Find("Canvas/Losing Screen").activeSelf);
-            Pick(game, Wrong[2], 0.6f);
-            Assert.All(hearts, h => Assert.Equal(Color.black, h.color));
-            Assert.True(game.Find("Canvas/Losing Screen").activeSelf);
-        }
-
-        [Fact]
-        public void WrongPicksCountOncePerNewElementAndBlockClicksHalfASecond()
+        public void WrongPicksCountOncePerNewElementAndRestartStartsAfresh()
         {
             var game = new Game("MiniGame");
             var hearts = Enumerable.Range(1, 3).Select(i => game.Get<Image>($"Canvas/Lives/Life {i}")).ToArray();
             Pick(game, Wrong[0]);
             Pick(game, Wrong[1], 0.6f); // within the half second: ignored
             Pick(game, Wrong[0], 0.6f); // the same element again: no life
-            Assert.Equal(1, hearts.Count(h => h.color == Color.black));
+            Assert.Equal(new[] { false, false, true }, hearts.Select(h => h.color == Color.black));
             Pick(game, Wrong[1], 0.6f);
             Pick(game, Wrong[0], 0.6f); // alternating costs a life each time
             Assert.True(game.Find("Canvas/Losing Screen").activeSelf);
+
+            var lost = Puzzle;
+            Assert.DoesNotContain("Error", game.Do("click Canvas/Losing Screen/Restart"));
+            Assert.NotSame(lost, Puzzle);
+            Assert.False(game.Find("Canvas/Losing Screen").activeSelf);
+            Assert.All(Enumerable.Range(1, 3), i => Assert.NotEqual(Color.black, game.Get<Image>($"Canvas/Lives/Life {i}").color));
         }
 
         [Fact]

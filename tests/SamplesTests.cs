@@ -55,14 +55,14 @@ namespace Tests
             Assert.NotEqual(0f, world.x, 1); // turning about the scene's up tilts it in its parent
             var pitch = game.Get<AudioSource>("Pitch Randomizer").pitch;
             Assert.InRange(pitch, 0.9f, 1.1f);
+            Assert.NotEqual(1f, pitch); // the randomizer ran
         }
 
         [Fact]
         public void FrameRateAndTimeSlider()
         {
             var game = new Game("Samples");
-            Assert.Equal(60, Application.targetFrameRate);
-            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Contains("; targetFrameRate 60; vSyncCount 0", game.Do("dump"));
             game.Do("slider Canvas/Time Slider 0.25", "wait 0.1");
             Assert.Equal(0.25f, Time.timeScale);
         }

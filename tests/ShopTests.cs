@@ -95,7 +95,7 @@ namespace Tests
             Assert.Equal(new[] { "Pillar", "Gate", "Altar", "Outer Wall (1)" }, pieces.Select(p => p.GetSprite().name));
             Assert.Equal(new[] { false, true, true, true }, pieces.Select(p => p.GetItemData().isLocked));
             Assert.Equal(new[] { "1", "0", "0", "0" }, pieces.Select(p => p.remainingShopItems.remainingItemsText.text));
-            Assert.All(pieces, p => Assert.Equal("/3", p.remainingShopItems.exactItemsText.text));
+            Assert.All(pieces, p => Assert.Equal("/1", p.remainingShopItems.exactItemsText.text));
         }
 
         [Fact]

@@ -201,7 +201,20 @@ namespace Tests
         }
 
         [Fact]
-        public void SegmentedModeTurnsSwapOn() { Start(); Assert.True(game.Get<Toggle>("Canvas/Mode Switch/Swap").isOn); }
+        public void ModeSwitchRebuildsTheBoardInTheChosenMode()
+        {
+            Start();
+            var swap = game.Get<Toggle>("Canvas/Mode Switch/Swap");
+            Assert.True(swap.isOn);
+            game.Do("toggle Canvas/Mode Switch/Sliding on", "wait 0.8");
+            Assert.Equal((PuzzleMode.Sliding, false, 0.35f), (Manager.CurrentMode, swap.isOn, game.Get<Image>("Canvas/Top Bar/Swap Icon").color.a));
+            int gap = Gap.currentIndex;
+            var near = Manager.Tiles.First(t => Shuffler.AreAdjacent(3, t.currentIndex, gap));
+            game.Do($"click {Path(near)}");
+            Assert.Equal(gap, near.currentIndex);
+            game.Do("toggle Canvas/Mode Switch/Swap on", "wait 0.8");
+            Assert.Equal((PuzzleMode.Swap, false), (Manager.CurrentMode, Manager.Tiles.Any(t => t.isEmpty)));
+        }
 
         // A caller's board: tiles from TilePool on the scene's Tile prefab, laid out solved.
         private PuzzleContext Context(int grid, bool gap)

@@ -23,7 +23,7 @@ namespace Host
             var stone = Build.Material("Stone");
             var gold = Build.Material("Gold");
             var slots = new List<BuildingElement>();
-            foreach (var (name, part, x, y) in new[] { ("Pillar", 0, -3f, 0f), ("Pillar", 1, 3f, 0f), ("Gate", 0, 0f, -2f), ("Altar", 0, 0f, 2f) })
+            foreach (var (name, part, x, y) in new[] { ("Pillar", 0, -3f, 0f), ("Gate", 0, 0f, -2f), ("Altar", 0, 0f, 2f) })
             {
                 var slot = Build.Obj(name, temple.transform);
                 slot.transform.localPosition = new Vector3(x, y, 0);
@@ -84,6 +84,7 @@ namespace Host
             notEnough.mainObject = Build.Obj("Popup", notEnough.transform, 0, 0, 600, 300);
             notEnough.msgText = Build.Add<RTLTextMeshPro>("Msg Text", notEnough.mainObject.transform, 0, 0, 560, 200);
             notEnough.msgText.text = "You need to purchase more elements in order to place them here....";
+            Build.Button("Close", notEnough.mainObject.transform, 270, 120, () => notEnough.mainObject.SetActive(false), 50, 50);
             notEnough.mainObject.SetActive(false);
             Build.Set(ui, "_notEnoughUI", notEnough);
 

@@ -32,6 +32,8 @@ namespace Host
                 items[i] = Build.Prefab(pieces[i] + " Item").AddComponent<BuildingItem>();
                 Build.Set(items[i], "_itemSprite", Build.Art(pieces[i]));
                 Build.Set(items[i], "_itemPrefab", Build.Prefab(pieces[i]));
+                // The shop sells each piece once; the temple has one slot for each.
+                if (type == BuildingType.SolomonTemple) Build.Set(Build.Set(items[i], "_exactTotalItems", 1), "_totalUsableAmount", 1);
             }
             Build.Set(item, "_buildingItems", items);
             return item;

@@ -117,6 +117,7 @@ namespace Host
             marker.allContent = Build.Obj("Content", marker.transform);
             marker.city = Build.Obj("City", marker.allContent.transform);
             marker.locationSprite = MapSprite("Location", marker.city.transform, Build.Art("Location Pin"));
+            marker.locationSprite.gameObject.AddComponent<Billboard>();
             marker.whiteSprite = MapSprite("White", marker.city.transform, Build.Art("White Circle"));
             var asset = Build.Asset<DroppableCity>(name);
             asset.cityName = name;

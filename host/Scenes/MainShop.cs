@@ -80,7 +80,6 @@ namespace Host
             var hebrew = Build.Add<RTLTextMeshPro>("Hebrew Text", canvas, 0, 300, 400, 60);
             hebrew.text = "שלום (עולם) 123";
             hebrew.gameObject.AddComponent<UI_RTLFix>();
-            Build.Text("Label", canvas, 0, -330, "Learning Game").gameObject.AddComponent<Billboard>();
         }
 
         /// <summary>The project's locales, in its order: English, French, Hebrew.</summary>

@@ -123,8 +123,11 @@ namespace Host
             // The mode switch.
             var modes = Build.Add<UISegmentedMode>("Mode Switch", c, 450, 200, 240, 60);
             Build.Set(modes, "manager", manager);
-            Build.Set(modes, "swapToggle", Build.Add<Toggle>("Swap", modes.transform, -60, 0, 110, 50));
-            Build.Set(modes, "slidingToggle", Build.Add<Toggle>("Sliding", modes.transform, 60, 0, 110, 50));
+            var swap = Build.Add<Toggle>("Swap", modes.transform, -60, 0, 110, 50);
+            var sliding = Build.Add<Toggle>("Sliding", modes.transform, 60, 0, 110, 50);
+            swap.group = sliding.group = modes.gameObject.AddComponent<ToggleGroup>();
+            Build.Set(modes, "swapToggle", swap);
+            Build.Set(modes, "slidingToggle", sliding);
         }
     }
 }

@@ -20,6 +20,12 @@ namespace Learning
         {
             if(targetCamera == null)
                 return;
+
+            // Turns to face the camera; with lockYAxis only about the y axis, so it stays upright.
+            Vector3 target = targetCamera.transform.position;
+            if(lockYAxis)
+                target.y = transform.position.y;
+            transform.LookAt(target);
         }
     }
 }

@@ -50,6 +50,7 @@ namespace Learning
                 await Task.Delay(500);
                 PuzzleController.Instance.UseHint();
             });
+            restartBtn.onClick.AddListener(() => SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex));
             bottomCoinText.text = PlayerPrefs.GetInt("coins").ToString();
             // The repeat rate is picked once, between 8 and 15 s, and the first call comes after 3
             // s. The string must match the method name.

@@ -14,6 +14,7 @@ namespace Learning
 
         public void Execute()
         {
+            transform.DOKill();
             gameObject.SetActive(true);
             transform.localScale = Vector3.zero;
             transform.DOScale(_targetScale, _duration).SetEase(Ease.OutBack);
@@ -21,6 +22,7 @@ namespace Learning
 
         public void Undo()
         {
+            transform.DOKill();
             transform.DOScale(Vector3.zero, _duration).SetEase(Ease.InBack)
                 .OnComplete(() => gameObject.SetActive(false));
         }

@@ -207,10 +207,10 @@ namespace SlidingPuzzle
         {
             config.mode = m;
             UpdateModeTopBarIcons();
-            StartCoroutine(RebuildThenShuffle());
+            StartCoroutine(RebuildThenShuffle(keepMode: true));
         }
 
-        IEnumerator RebuildThenShuffle()
+        IEnumerator RebuildThenShuffle(bool keepMode = false)
         {
             // Endless: change image only when roundIndex changes
             if (config != null && config.endlessMode && puzzleSet != null)
@@ -234,12 +234,12 @@ namespace SlidingPuzzle
                 // The alternating pattern overrides both the mode randomizer and the phased grid
                 // progression.
                 ComputeAlternatingPattern(roundIndex, out var altMode, out var altGrid);
-                config.mode = altMode;
+                if (!keepMode) config.mode = altMode;
                 config.gridSize = altGrid;
             }
             else
             {
-                if (randomizeModePerRound)
+                if (randomizeModePerRound && !keepMode)
                 {
                     // With swapWeight 0.7, about 70% of rounds are Swap.
                     float r = UnityEngine.Random.value;

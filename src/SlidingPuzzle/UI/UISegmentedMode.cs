@@ -15,6 +15,8 @@ namespace SlidingPuzzle.UI
             // its scene value.
             if (swapToggle)
                 swapToggle.isOn = manager != null && manager.GetComponent<PuzzleManager>() != null; // sync initial visual
+            if (swapToggle) swapToggle.onValueChanged.AddListener(on => { if (on) manager.SetMode(PuzzleMode.Swap); });
+            if (slidingToggle) slidingToggle.onValueChanged.AddListener(on => { if (on) manager.SetMode(PuzzleMode.Sliding); });
         }
     }
 }

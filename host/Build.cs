@@ -82,8 +82,6 @@ namespace Host
             return t;
         }
 
-        public static Button Wire(Button button, UnityAction action) { button.onClick.AddPersistentListener(action); return button; }
-
         public static Button Button(string name, Transform parent, float x, float y, UnityAction action = null, float w = 160, float h = 60)
         {
             var go = Obj(name, parent, x, y, w, h);

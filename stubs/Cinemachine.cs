@@ -34,9 +34,8 @@ namespace Unity.Cinemachine
     public struct LensSettings
     {
         public float FieldOfView;
-        public float OrthographicSize;
 
-        public static LensSettings Default => new LensSettings { FieldOfView = 40f, OrthographicSize = 10f };
+        public static LensSettings Default => new LensSettings { FieldOfView = 40f };
     }
 
     public class CinemachineCamera : MonoBehaviour

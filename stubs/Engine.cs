@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static int frameCount { get; private set; }
         public static float timeScale { get => _timeScale; set => _timeScale = Math.Max(0f, value); }
         internal static void Advance(float dt)
         {
@@ -26,7 +25,6 @@ namespace UnityEngine
             unscaledTime += dt;
             deltaTime = dt * _timeScale;
             time += deltaTime;
-            frameCount++;
         }
     }
 
@@ -244,11 +242,10 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int playCount { get; private set; }
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
-            isPlaying = true; playCount++;
+            isPlaying = true;
             if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Play(false);
         }
         public void Stop() => Stop(true);

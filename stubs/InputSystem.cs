@@ -1,18 +1,15 @@
 // Stand-in for Unity's Input System package (UnityEngine.InputSystem: InputAction, its
-// CallbackContext and phases, InputActionMap, Pointer.current, Mouse.current): own plain code so
-// the project's scripts run outside Unity.
+// CallbackContext and phases, InputActionMap, Pointer.current): own plain code so the project's
+// scripts run outside Unity.
 //
-// Devices. There is one pointer, which is a mouse (Pointer.current == Mouse.current), a keyboard
-// and a touch screen. Their state lives in the static class DeviceState, which the host (or a
-// test) changes between frames:
+// Devices. There is one pointer, which is a mouse, a keyboard and a touch screen. Their state
+// lives in the static class DeviceState, which the host (or a test) changes between frames:
 //   DeviceState.SetPointer(Vector2 screen)          pointer moves to a screen point
-//   DeviceState.SetButton(string button, bool down) "left", "middle" or "right" mouse button
+//   DeviceState.SetButton(string button, bool down) the "left" or "middle" mouse button
 //   DeviceState.Scroll(float dy)                    one wheel step of dy
 //   DeviceState.SetMove(Vector2 v)                  the move keys (WASD / arrows), (0,0) = released
 //   DeviceState.SetKey(char key, bool down)         a keyboard key, e.g. 'c'
-//   DeviceState.SetTouches(Vector2[] points)        the fingers on the screen now (empty = none);
-//                                                   the first finger down presses "<Touchscreen>/press",
-//                                                   the last one up releases it
+//   DeviceState.SetTouches(Vector2[] points)        the fingers on the screen now (empty = none)
 //   DeviceState.Reset()                             everything released, no action enabled (no events)
 // A change fires, at once, the enabled InputActions bound to that control, as the Input System
 // does when it processes the event:
@@ -25,13 +22,13 @@
 //   Disabling an action that is in progress fires canceled.
 //   An action enabled while its control is already actuated starts on the control's next change.
 // An exception thrown by a callback is logged and the other callbacks still run.
-// Bindings understood: "<Pointer>/position" "<Mouse>/position" (pointer), "<Pointer>/press"
-// "<Mouse>/press" "<Mouse>/leftButton" (left), "<Mouse>/middleButton", "<Mouse>/rightButton",
-// "<Mouse>/scroll", "<Touchscreen>/press", "<Keyboard>/move" (the move keys as one Vector2),
-// "<Keyboard>/<letter>".
-// Per-frame state (Pointer.current.delta: the pointer movement since the last frame,
-// wasPressedThisFrame, touch deltas) is cleared at the end of each frame (PlayerLoop.OnFrameEnd).
-// Touches do not move the pointer or press its button.
+// Bindings understood: "<Pointer>/position", "<Pointer>/press" "<Mouse>/leftButton" (left),
+// "<Mouse>/middleButton", "<Mouse>/scroll", "<Touchscreen>/press", "<Keyboard>/move" (the move keys
+// as one Vector2), "<Keyboard>/<letter>".
+// Per-frame state (Pointer.current.delta: the pointer movement since the last frame, touch
+// deltas) is cleared at the end of each frame (PlayerLoop.OnFrameEnd).
+// Touches do not move the pointer or press its button; the first finger down presses
+// "<Touchscreen>/press" and the last one up releases it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
@@ -236,63 +233,13 @@ namespace UnityEngine.InputSystem
         public override string ToString() => name ?? "<Unnamed>";
     }
 
-    public abstract class InputControl
-    {
-        public string name { get; internal set; }
-        public string path { get; internal set; }
-        public override string ToString() => path;
-    }
-
-    public abstract class InputControl<TValue> : InputControl where TValue : struct
-    {
-        public abstract TValue ReadValue();
-        public TValue value => ReadValue();
-    }
-
-    public abstract class InputDevice
-    {
-        public string name { get; internal set; }
-        public override string ToString() => name;
-    }
-
     /// <summary>The pointer; here always the one mouse.</summary>
-    public class Pointer : InputDevice
+    public class Pointer
     {
-        internal Pointer()
-        {
-            position = new Vector2Control("position", "<Pointer>/position", () => DeviceState.PointerPosition);
-            delta = new Vector2Control("delta", "<Pointer>/delta", () => DeviceState.PointerDelta);
-            press = new ButtonControl("press", "<Pointer>/press", "left");
-        }
+        public static Pointer current { get; } = new Pointer();
 
-        public static Pointer current => Mouse.current;
-
-        public Vector2Control position { get; }
         /// <summary>The pointer movement since the last frame.</summary>
-        public Vector2Control delta { get; }
-        public ButtonControl press { get; }
-    }
-
-    public class Mouse : Pointer
-    {
-        private static readonly Mouse _current = new Mouse();
-
-        private Mouse()
-        {
-            name = "Mouse";
-            leftButton = new ButtonControl("leftButton", "<Mouse>/leftButton", "left");
-            middleButton = new ButtonControl("middleButton", "<Mouse>/middleButton", "middle");
-            rightButton = new ButtonControl("rightButton", "<Mouse>/rightButton", "right");
-            scroll = new Vector2Control("scroll", "<Mouse>/scroll", () => DeviceState.ScrollThisFrame);
-        }
-
-        public new static Mouse current => _current;
-
-        public ButtonControl leftButton { get; }
-        public ButtonControl middleButton { get; }
-        public ButtonControl rightButton { get; }
-        /// <summary>The wheel movement since the last frame.</summary>
-        public Vector2Control scroll { get; }
+        public Vector2Control delta { get; } = new Vector2Control(() => DeviceState.PointerDelta);
     }
 
     /// <summary>
@@ -303,7 +250,6 @@ namespace UnityEngine.InputSystem
     {
         private static readonly List<InputAction> enabledActions = new List<InputAction>();
         private static readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
-        private static readonly HashSet<string> pressedThisFrame = new HashSet<string>();
         private static readonly Dictionary<char, bool> keys = new Dictionary<char, bool>();
         private static readonly List<Touch> touches = new List<Touch>();
         private static bool hooked;
@@ -312,8 +258,6 @@ namespace UnityEngine.InputSystem
         public static Vector2 PointerPosition { get; private set; }
         /// <summary>The pointer movement since the last frame.</summary>
         public static Vector2 PointerDelta { get; private set; }
-        /// <summary>The wheel movement since the last frame.</summary>
-        public static Vector2 ScrollThisFrame { get; private set; }
         /// <summary>The move keys as one vector.</summary>
         public static Vector2 Move { get; private set; }
 
@@ -323,24 +267,22 @@ namespace UnityEngine.InputSystem
             if (screen == PointerPosition) return;
             PointerDelta += screen - PointerPosition;
             PointerPosition = screen;
-            Send(screen, "<Pointer>/position", "<Mouse>/position");
+            Send(screen, "<Pointer>/position");
         }
 
-        /// <summary>button: "left", "middle" or "right".</summary>
+        /// <summary>button: "left" or "middle".</summary>
         public static void SetButton(string button, bool down)
         {
             Hook();
             string[] paths;
             switch (button)
             {
-                case "left": paths = new[] { "<Pointer>/press", "<Mouse>/press", "<Mouse>/leftButton" }; break;
+                case "left": paths = new[] { "<Pointer>/press", "<Mouse>/leftButton" }; break;
                 case "middle": paths = new[] { "<Mouse>/middleButton" }; break;
-                case "right": paths = new[] { "<Mouse>/rightButton" }; break;
-                default: throw new ArgumentException($"Unknown mouse button '{button}' (left, middle, right)", nameof(button));
+                default: throw new ArgumentException($"Unknown mouse button '{button}' (left, middle)", nameof(button));
             }
             if (IsDown(button) == down) return;
             buttons[button] = down;
-            if (down) pressedThisFrame.Add(button);
             Send(down ? 1f : 0f, paths);
         }
 
@@ -349,7 +291,6 @@ namespace UnityEngine.InputSystem
         {
             Hook();
             if (dy == 0f) return;
-            ScrollThisFrame += new Vector2(0f, dy);
             Send(new Vector2(0f, dy), "<Mouse>/scroll");
             Send(Vector2.zero, "<Mouse>/scroll");
         }
@@ -404,13 +345,11 @@ namespace UnityEngine.InputSystem
             buttons.Clear();
             keys.Clear();
             touches.Clear();
-            pressedThisFrame.Clear();
-            PointerPosition = PointerDelta = ScrollThisFrame = Move = Vector2.zero;
+            PointerPosition = PointerDelta = Move = Vector2.zero;
         }
 
         public static bool IsDown(string button) => buttons.TryGetValue(button, out var d) && d;
         public static bool IsKeyDown(char key) => keys.TryGetValue(char.ToLowerInvariant(key), out var d) && d;
-        public static bool WasPressedThisFrame(string button) => pressedThisFrame.Contains(button);
         public static int TouchCount => touches.Count;
         public static Touch GetTouch(int index)
         {
@@ -441,8 +380,6 @@ namespace UnityEngine.InputSystem
         private static void EndOfFrame()
         {
             PointerDelta = Vector2.zero;
-            ScrollThisFrame = Vector2.zero;
-            pressedThisFrame.Clear();
             for (int i = 0; i < touches.Count; i++)
             {
                 var t = touches[i];
@@ -456,19 +393,10 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.Controls
 {
-    public class Vector2Control : InputControl<Vector2>
+    public class Vector2Control
     {
         private readonly Func<Vector2> read;
-        internal Vector2Control(string name, string path, Func<Vector2> read) { this.name = name; this.path = path; this.read = read; }
-        public override Vector2 ReadValue() => read();
-    }
-
-    public class ButtonControl : InputControl<float>
-    {
-        private readonly string button;
-        internal ButtonControl(string name, string path, string button) { this.name = name; this.path = path; this.button = button; }
-        public override float ReadValue() => isPressed ? 1f : 0f;
-        public bool isPressed => DeviceState.IsDown(button);
-        public bool wasPressedThisFrame => DeviceState.WasPressedThisFrame(button);
+        internal Vector2Control(Func<Vector2> read) { this.read = read; }
+        public Vector2 ReadValue() => read();
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's TextMeshPro package (TMPro: TMP_Text, TextMeshProUGUI, TextMeshPro,
-// TMP_FontAsset, TMP_Dropdown): own plain code so the project's scripts run outside Unity. Nothing
+// Stand-in for Unity's TextMeshPro package (TMPro: TMP_Text, TextMeshProUGUI, TMP_FontAsset,
+// TMP_Dropdown): own plain code so the project's scripts run outside Unity. Nothing
 // is drawn; a text keeps its string, colour, size and font for the host's dump.
 using System;
 using System.Collections.Generic;
@@ -23,9 +23,6 @@ namespace TMPro
     /// <summary>A text on a canvas.</summary>
     public class TextMeshProUGUI : TMP_Text { }
 
-    /// <summary>A text in the 3D world.</summary>
-    public class TextMeshPro : TMP_Text { }
-
     /// <summary>
     /// value picks one of options. With a placeholder set, value
     /// may also be -1 (nothing chosen: the placeholder shows); without one it stays within the
@@ -37,13 +34,9 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }

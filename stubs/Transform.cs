@@ -168,7 +168,5 @@ namespace UnityEngine
             localPoint = new Vector2(screenPoint.x - p.x, screenPoint.y - p.y);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => rect.ScreenRect().Contains(screenPoint);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => RectangleContainsScreenPoint(rect, screenPoint);
     }
 }

@@ -117,10 +117,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+        public bool isOn { get => m_IsOn; set => Set(value); }
 
-        private void Set(bool value, bool sendCallback)
+        private void Set(bool value)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
@@ -129,9 +128,9 @@ namespace UnityEngine.UI
                 && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
             {
                 m_IsOn = true;
-                m_Group.NotifyToggleOn(this, sendCallback);
+                m_Group.NotifyToggleOn(this);
             }
-            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+            onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -149,13 +148,10 @@ namespace UnityEngine.UI
 
         private IEnumerable<Toggle> Toggles() => FindObjectsOfType<Toggle>().Where(t => t.group == this);
 
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        public void NotifyToggleOn(Toggle toggle)
         {
             foreach (var t in Toggles().ToList())
-            {
-                if (t == toggle) continue;
-                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
+                if (t != toggle) t.isOn = false;
         }
 
         public bool AnyTogglesOn() => Toggles().Any(t => t.isOn);
@@ -187,13 +183,9 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }

@@ -1,7 +1,5 @@
 // The scene registry in build order. Each scene's builder lives in its own file beside this one.
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -16,10 +14,9 @@ namespace Host
             foreach (var name in Names)
             {
                 var builder = typeof(Scenes).GetMethod("Build" + name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-                Action build = builder != null ? () => builder.Invoke(null, null) : (Action)(() => Debug.Log($"scene {name} is not built yet"));
                 SceneManager.Register(name, () =>
                 {
-                    try { build(); }
+                    try { builder.Invoke(null, null); }
                     catch (System.Reflection.TargetInvocationException e) { throw e.InnerException ?? e; }
                 });
             }

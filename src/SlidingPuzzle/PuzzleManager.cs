@@ -256,8 +256,8 @@ namespace SlidingPuzzle
             if (timer != null && config.useTimer)
             {
                 int seconds = SecondsFor(config.mode, config.gridSize);
-                // Reset silently and paused, so the countdown does not run during the solved
-                // preview or the shuffle. It starts only after the shuffle finishes.
+                // Reset to the new time and paused, so the countdown does not run during the
+                // solved preview or the shuffle. It starts only after the shuffle finishes.
                 timer.ResetTimer(seconds, pause: true);
                 timer.Pause();
             }

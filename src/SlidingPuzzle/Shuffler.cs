@@ -103,7 +103,7 @@ namespace SlidingPuzzle
         }
 
         /// <summary>
-        /// Scramble the sliding puzzle by performing N random legal moves from solved state.
+        /// Scramble the sliding puzzle by performing N random legal moves from the current gap.
         /// Inverse of a legal move is legal, so the result is solvable at parity.
         /// </summary>
         public static void SlidingShuffleByRandomMoves(List<Tile> tiles, BoardLayout layout, int grid, ref int emptyIndex, System.Random rng, int moves)
@@ -152,7 +152,7 @@ namespace SlidingPuzzle
         }
 
         /// <summary>
-        /// Sliding scramble: perform N random legal slides from the solved state.
+        /// Sliding scramble: perform N random legal slides from the current gap.
         /// This guarantees solvability and can maintain parity.
         /// </summary>
         public static void SlidingRandomMoves(List<Tile> tiles, BoardLayout layout, int grid, ref int emptyIndex, System.Random rng, int moves)

@@ -12,7 +12,7 @@ namespace PuzzleGame.Economy
 
         public static void AwardCoinsSafe(int amount)
         {
-            if (amount > 0) Accessories.SetTotalCoins(amount);
+            Accessories.SetTotalCoins(amount);
         }
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace PuzzleGame.Economy
         /// </summary>
         public static bool SpendCoinsSafe(int amount)
         {
-            if (amount < 0 || Balance < amount) return false;
+            if (Balance < amount) return false;
             Accessories.SetTotalCoins(-amount);
             return true;
         }

@@ -104,12 +104,10 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
-        /// <summary>Stops the live tweens of target where they are; returns how many.</summary>
-        internal static int Kill(UnityEngine.Object target)
+        /// <summary>Stops the tweens of target where they are.</summary>
+        internal static void Kill(UnityEngine.Object target)
         {
-            var live = tweens.FindAll(t => !t.killed && t.Target == target);
-            foreach (var t in live) t.killed = true;
-            return live.Count;
+            foreach (var t in tweens) if (t.Target == target) t.killed = true;
         }
 
         private static void Update()
@@ -130,7 +128,7 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
             => new ScaleTweener(target, endValue, duration);
 
-        public static int DOKill(this Component target) => TweenRunner.Kill(target);
+        public static void DOKill(this Component target) => TweenRunner.Kill(target);
     }
 
     public static class TweenSettingsExtensions

@@ -159,7 +159,7 @@ namespace Learning
             Debug.Log($"Part 2 is running");
                 ItemData temp = new ItemData();
 
-                // Only the entry whose id matches the gift piece is unlocked and gets totalPurchased = 1.
+                // Only the entry with the gift piece's id is unlocked and gets totalPurchased = 1.
                 foreach (var item in buildingItemData.itemDataList)
                 {
                     if (item.itemId == BuildingItemForGift.GetItemId())

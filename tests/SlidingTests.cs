@@ -134,6 +134,8 @@ namespace Tests
             Start(1);
             QuickWin();
             foreach (int cell in SlidingSolution()) game.Do($"click {Path(At(cell))}");
+            var last = Path(At(5));
+            game.Do($"click {last}", $"click {last}"); // solved again while the win plays: it pays once
             Assert.Equal(100, CoinBank.Balance);
             game.Do("wait 0.5", "click Canvas/Win Panel/Next", "wait 0.8");
             Assert.Equal((2, PuzzleMode.Swap, "01:00"), (Round, Manager.CurrentMode, Clock));
@@ -156,6 +158,9 @@ namespace Tests
             game.Do("click Canvas/Fail Panel/Retry", "wait 0.8");
             Assert.Equal((false, 2, image, "01:00"), (Shown("Fail Panel"), Round, Picture, Clock));
 
+            SolveByDrags();
+            game.Do("click Canvas/Reset", "wait 6"); // the won round's win sequence ends with it
+            Assert.Equal((Vector3.one, false), (Manager.Board.localScale, Shown("Win Panel")));
             QuickWin();
             SolveByDrags();
             game.Do("wait 0.5", "click Canvas/Win Panel/Restart All", "wait 0.8");

@@ -35,8 +35,9 @@ namespace SlidingPuzzle
             int r = index / cols;
             int c = index % cols;
 
-            float boardLeft = -size.x / 2f + cell / 2f;
-            float boardTop  =  size.y / 2f - cell / 2f;
+            // The grid is centred on the board, whatever space the floored cells leave.
+            float boardLeft = -(cols * cell + (cols - 1) * spacing) / 2f + cell / 2f;
+            float boardTop  =  (rows * cell + (rows - 1) * spacing) / 2f - cell / 2f;
 
             float x = boardLeft + c * (cell + spacing);
             float y = boardTop  - r * (cell + spacing);

@@ -296,7 +296,8 @@ namespace SlidingPuzzle
             tempFX.Add(go);
 
             float t = 0f;
-            while (t < seconds)
+            // Ends early once ClearFX has removed the image, e.g. when a newer hint starts.
+            while (t < seconds && go)
             {
                 t += Time.unscaledDeltaTime;
                 // The alpha goes 0 to 1 and back every second, capped at 0.85 opacity.
@@ -452,9 +453,9 @@ namespace SlidingPuzzle
             int cur = GetLifetimeFreeHintsLeft();
             int updated = cur + Mathf.Max(0, count);
             SaveLifetimeFreeHintsLeft(updated);
-            // Replaces the in-session count with the stored value, which matches freeLeft whenever
-            // the lifetime pool is on.
-            freeLeft = updated; // refresh in-session pool from storage
+            // With the lifetime pool on, the in-session count is the stored value, which matches
+            // freeLeft; with it off, the grant adds to this round's free hints.
+            freeLeft = useLifetimeFreeHint ? updated : freeLeft + Mathf.Max(0, count);
             UpdateHintCounterUI();
 
             if (buyHintPanel && buyHintPanel.activeSelf)

@@ -30,7 +30,8 @@ namespace SlidingPuzzle
 
             // tween using unscaled time so it works while paused
             float t = 0f;
-            // A fadeTime of 0 or less skips the loop, and the panel jumps straight to full alpha.
+            // A fadeTime of 0 or less skips the loop, and the panel jumps straight to full alpha
+            // and size.
             while (t < fadeTime)
             {
                 t += Time.unscaledDeltaTime;
@@ -46,6 +47,7 @@ namespace SlidingPuzzle
             }
 
             panel.alpha = 1f;
+            if (scaleRoot != null) scaleRoot.localScale = Vector3.one;
 
             // Play confetti burst
             if (confettiPrefab != null && confettiTarget != null)

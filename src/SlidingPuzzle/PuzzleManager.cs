@@ -86,6 +86,8 @@ namespace SlidingPuzzle
 
         // Panel coins countup coroutine
         private Coroutine coinsUICo;
+        // The win sequence of this board; set until the next board is set up, so a win pays once.
+        private Coroutine winSeqCo;
 
         private IImageSlicer slicer = new SpriteSlicer();
         private int imageRoundStamp = -1; // which roundIndex last fetched a new random image
@@ -268,7 +270,8 @@ namespace SlidingPuzzle
 
             yield return Shuffle();
 
-            if (timer != null && config.useTimer && startTimerAfterShuffle)
+            // A pause during the preview keeps the clock stopped; Resume starts it.
+            if (timer != null && config.useTimer && startTimerAfterShuffle && !IsPaused)
                 timer.StartTimer();
 
             if (hintSystem != null)
@@ -295,6 +298,7 @@ namespace SlidingPuzzle
 
         private void BuildSolved()
         {
+            StopWinSequence();
             HideWin(); HideFail();
 
             if (config == null || board == null || tilePrefab == null)
@@ -359,6 +363,7 @@ namespace SlidingPuzzle
         IEnumerator Shuffle()
         {
             var rng = new System.Random();
+            StopWinSequence();
 
             if (CurrentMode == PuzzleMode.Swap)
             {
@@ -456,6 +461,7 @@ namespace SlidingPuzzle
         // ---- WIN / FAIL ----
         public void CheckWin()
         {
+            if (winSeqCo != null) return;
             // The gap tile is skipped, so only the image tiles must sit at their correct index.
             for (int i = 0; i < tiles.Count; i++)
             {
@@ -482,7 +488,7 @@ namespace SlidingPuzzle
             if (coinsUICo != null) StopCoroutine(coinsUICo);
             coinsUICo = StartCoroutine(CountUpCoins(prev, next));
 
-            StartCoroutine(PlayWinSequenceDelayed());
+            winSeqCo = StartCoroutine(PlayWinSequenceDelayed());
 
             if (config.endlessMode && puzzleSet != null && autoAdvanceOnWin)
                 nextRoundCo = StartCoroutine(AdvanceNextRoundAfterDelay(Mathf.Max(0.5f, nextRoundDelay)));
@@ -579,6 +585,13 @@ namespace SlidingPuzzle
         }
 
         private void HideWin() { if (winPanelGO) winPanelGO.SetActive(false); }
+
+        private void StopWinSequence()
+        {
+            if (winSeqCo != null) StopCoroutine(winSeqCo);
+            winSeqCo = null;
+            if (confettiGroup) confettiGroup.SetActive(false);
+        }
         private void HideFail() { if (failPanelGO) failPanelGO.SetActive(false); }
 
         // ---- Mode/Grid progression ----

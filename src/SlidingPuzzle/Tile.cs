@@ -31,6 +31,7 @@ namespace SlidingPuzzle
         [SerializeField] private Image highlightOverlay;
 
         private Coroutine pulseCo;
+        private Color pulseBase;
 
         /// <summary>
         /// Called again when a pooled tile is reused, so components are fetched only once, and
@@ -112,7 +113,9 @@ namespace SlidingPuzzle
 
         private System.Collections.IEnumerator PulseImage(Image img, Color color, float seconds)
         {
-            var baseC = img.color;
+            // A pulse that cut a running one short keeps that one's base, not its tint.
+            var baseC = pulseCo != null ? pulseBase : img.color;
+            pulseBase = baseC;
             float t = 0; while (t < seconds)
             {
                 // Unscaled time keeps the pulse running while timeScale is 0.
@@ -124,6 +127,7 @@ namespace SlidingPuzzle
                 yield return null;
             }
             img.color = baseC;
+            pulseCo = null;
         }
 
         public void OnEndDrag(PointerEventData eventData)

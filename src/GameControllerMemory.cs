@@ -387,7 +387,7 @@ public class GameControllerMemory : MonoBehaviour
             first = second = null;
         }
 
-        LockAll(false);
+        LockAll(hasFailedThisRound);
     }
 
     private void TryHandleMilestoneAfterRoundClear()

@@ -50,6 +50,13 @@ namespace Tests
             Assert.Equal(new[] { "Hover Sound" }, game.Get<AudioSource>("Audio Controller").played);
             game.Do("point 640 700", "wait 0.3");
             Assert.Equal(1f, drum.localScale.x, 2);
+
+            game.Do(Point(Element(Wrong[0]).transform.position), "wait 0.1");
+            var at = Camera.main.WorldToScreenPoint(Element(Tray[0]).transform.position);
+            UnityEngine.InputSystem.DeviceState.SetPointer(at); // a tap: the point and the press in one frame
+            UnityEngine.InputSystem.DeviceState.SetButton("left", true);
+            game.Do("release");
+            Assert.Equal((false, true), (Element(Tray[0]).selectable, Element(Wrong[0]).selectable));
         }
 
         [Fact]
@@ -136,8 +143,17 @@ namespace Tests
             {
                 game.Do("menu Puzzle Controller Use Hint");
                 return game.Get<Image>("Canvas/Test Image").sprite.name;
-            });
+            }).ToList();
             Assert.Equal(Tray.OrderBy(n => n), hinted.OrderBy(n => n));
+
+            game = new Game("MiniGame"); // a found element is not hinted; no hint is left after the rest
+            Pick(game, Tray[0], 3.1f);
+            hinted = Enumerable.Range(0, 3).Select(_ =>
+            {
+                Assert.DoesNotContain("Error", game.Do("menu Puzzle Controller Use Hint"));
+                return game.Get<Image>("Canvas/Test Image").sprite?.name;
+            }).ToList();
+            Assert.Equal(Tray.Skip(1).OrderBy(n => n), hinted.Distinct().OrderBy(n => n));
         }
 
         [Fact]
@@ -145,14 +161,18 @@ namespace Tests
         {
             var game = new Game("MiniGame");
             var cam = game.Get<Camera>("Main Camera");
-            game.Do("scroll 5");
-            Assert.Equal(4.1f, cam.orthographicSize, 2);
+            game.Do("scroll 5"); // wheel up zooms in
+            Assert.Equal(3.1f, cam.orthographicSize, 2);
             game.Do("scroll 100", "wait 0.1");
-            Assert.Equal(5.9f, cam.orthographicSize, 2);
-            game.Do("scroll -100", "wait 0.1");
             Assert.Equal(2.1f, cam.orthographicSize, 2);
-            game.Do("touch 600 360 680 360", "touch 560 360 720 360", "touch");
-            Assert.Equal(2.2f, cam.orthographicSize, 2);
+            game.Do("scroll -100", "wait 0.1");
+            Assert.Equal(5.9f, cam.orthographicSize, 2);
+            game.Do("touch 600 360 680 360", "touch 560 360 720 360", "touch"); // fingers apart zoom in
+            Assert.Equal(5.8f, cam.orthographicSize, 2);
+            var zoom = game.Get<ZoomController>("Main Camera");
+            zoom.cameraMinSizeLimit = zoom.cameraMaxSizeLimit = 5f; // the default limits hold the size
+            game.Do("wait 0.1");
+            Assert.Equal(5f, cam.orthographicSize, 2);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Learning
         public Sprite buildingSprite;
 
         [SerializeField] string buildingName;
-        public string BuildingName { get { return cityName; } }
+        public string BuildingName { get { return buildingName; } }
 
         /// <summary>
         /// The name is kept in sync with the asset name on every edit. MapCity looks up sprites by

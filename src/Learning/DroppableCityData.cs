@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Learning
 {
-    [SerializeField]
+    [System.Serializable]
     public class DroppableCityData
     {
         public List<CustomCityData> cityDataList = new List<CustomCityData>();

@@ -95,10 +95,9 @@ namespace Learning
                                     if (bottomSprite.sprite == puzzleElement.elementSprite)
                                     {
                                         _currentPuzzle.SetBackground(true);
-                                        // Relies on the hover check having already set
-                                        // _currentHoveredPuzzleElement to the clicked element;
-                                        // null here would throw.
-                                        _currentHoveredPuzzleElement.selectable = false;
+                                        puzzleElement.selectable = false;
+                                        // A found element is no longer hinted.
+                                        hintSprites.RemoveAll(hint => hint.sprite == puzzleElement.elementSprite);
 
                                         _currentPuzzle.AnimatorFoundObject(puzzleElement);
                                         // Counted on click, before the animation ends, so the
@@ -140,7 +139,8 @@ namespace Learning
         [ContextMenu("Use Hint")]
         public void UseHint()
         {
-            // Throws once all hints are used, because the list is then empty.
+            // Does nothing once every tray element is hinted or found.
+            if (hintSprites.Count == 0) return;
             Sprite randomElementSprite = hintSprites[Random.Range(0, hintSprites.Count)].sprite;
            
             foreach (SpriteRenderer hintSprite in hintSprites)

@@ -45,17 +45,17 @@ namespace Learning {
                     }
                     var zoomValue = value;
 
-                    // Pulls the size back 0.1 inside the limit before applying the step, so the
-                    // size may end up a step beyond a limit. With both limits at 5, the second
-                    // check always applies and sets the size to 5.1.
+                    // Pulls the size back 0.1 inside the limit before applying the step; the
+                    // result is then kept within the limits, so with both limits at 5 it stays 5.
                     if (mainCamera.orthographicSize >= cameraMaxSizeLimit) {
                         mainCamera.orthographicSize = cameraMaxSizeLimit - 0.1f; 
                     }
                     if (mainCamera.orthographicSize <= cameraMinSizeLimit) {
                         mainCamera.orthographicSize = cameraMinSizeLimit + 0.1f; 
                     }
-                    // Positive input grows the orthographic size, which shows more of the scene.
-                    mainCamera.orthographicSize += zoomValue * zoomMultiplier;
+                    // Positive input (wheel up, fingers apart) shrinks the orthographic size,
+                    // which zooms in.
+                    mainCamera.orthographicSize = Mathf.Clamp(mainCamera.orthographicSize - zoomValue * zoomMultiplier, cameraMinSizeLimit, cameraMaxSizeLimit);
                 } catch (Exception ex) {
                     Debug.Log($"ERROR => {ex.Message}");
                 }

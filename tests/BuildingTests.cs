@@ -83,7 +83,10 @@ namespace Tests
         public void PlacingABoughtPieceKeepsItAndSavesItsPart()
         {
             var game = Start(1);
+            var behind = game.Find("Solomon Temple/Gate").transform; // a slot behind the Pillar slot
+            behind.position = Slot(game, "Pillar").transform.position + Camera.main.transform.forward * 2f;
             game.Do("key c press", "down " + Pillar, PillarAt);
+            Assert.False(Slot(game, "Gate").enabled); // the nearer slot is the target
             var slot = Slot(game, "Pillar");
             Assert.True(slot.enabled);
             Assert.All(slot.sharedMaterials, m => Assert.Equal(Color.green, m.color));
@@ -130,6 +133,10 @@ namespace Tests
             game.Do("release", "wait 0.5");
             Assert.False(gate.enabled);
             Assert.True(game.Get<BoxCollider>("Solomon Temple/Gate").enabled);
+            Assert.False(File.Exists(Path.Combine(game.Data, Accessories.buildingElementFileName)));
+
+            game.Do("down " + Pillar, PillarAt, GateAt, "release", "wait 0.5"); // its slot, then another
+            Assert.False(Slot(game, "Pillar").enabled);
             Assert.False(File.Exists(Path.Combine(game.Data, Accessories.buildingElementFileName)));
         }
 

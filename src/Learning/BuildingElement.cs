@@ -83,7 +83,9 @@ namespace Learning
                         await Task.Delay(100);
                     }
 
-                    if (!CheckIfWeCanDropThisBuilding(templeElementUI))
+                    // A slot left for another one before the release is not placed.
+                    if (BuildingTempleController.Instance.CurrentBuildingElement != this) DisableParts();
+                    else if (!CheckIfWeCanDropThisBuilding(templeElementUI))
                     {
                         _meshRenderer.material.color = Color.yellow;
                         BuildingTempleUIController.Instance.SetNotEnoughUI(

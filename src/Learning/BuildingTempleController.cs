@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Unity.Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -80,14 +81,15 @@ namespace Learning
                         _lastRay = Camera.main.ScreenPointToRay(ScreenPosition);
                         _hasRay = true;
                         var allHits = Physics.RaycastAll(_lastRay, Mathf.Infinity, layerMask);
-                        // Every hit is taken in order, so the last BuildingElement in the hit
-                        // array wins and each assignment raises buildingElementChangeEvent again.
-                        foreach (var hit in allHits)
+                        // The nearest BuildingElement hit is taken, raising buildingElementChangeEvent
+                        // once.
+                        foreach (var hit in allHits.OrderBy(hit => hit.distance))
                         {
                             if (hit.collider.gameObject.TryGetComponent(out BuildingElement buildingElement))
                             {
                                 Debug.Log("Hit building element: " + buildingElement.ElementName);
                                 CurrentBuildingElement = buildingElement;
+                                break;
                             }
                         }
                     };

@@ -145,7 +145,9 @@ namespace Tests
         {
             var game = Start(1, 1);
             Place(game, Pillar, PillarAt);
+            int handlers = InputController.c_press_event.GetInvocationList().Length;
             game.Do("scene BuildingScene", "wait 0.1");
+            Assert.Equal(handlers, InputController.c_press_event.GetInvocationList().Length); // the old camera's is gone
             Assert.True(Slot(game, "Pillar").enabled);
             Assert.False(Slot(game, "Gate").enabled);
             Assert.False(game.Get<BoxCollider>("Solomon Temple/Pillar").enabled);

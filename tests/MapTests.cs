@@ -92,7 +92,9 @@ namespace Tests
             Assert.Equal("Building A", Saved("Bethlehem").buildingName);
             Assert.True(Saved("Bethlehem").hasCorrectBuilding);
 
+            int handlers = InputController.screenClickEvent.GetInvocationList().Length;
             game.Do("scene Main");
+            Assert.Equal(handlers, InputController.screenClickEvent.GetInvocationList().Length); // the old cities' are gone
             var building = game.Get<SpriteRenderer>("Map/Bethlehem/Content/City/Building");
             Assert.True(building.enabled);
             Assert.Equal("BuildingA Building", building.sprite.name);

@@ -22,6 +22,7 @@ namespace Learning
         private Vector2 _dragDelta = Vector2.zero;
 
         private Vector2 _moveInput = Vector2.zero;
+        private System.Action<InputAction.CallbackContext> _onCPress;
         public bool majorRotation = true;
 
         public bool windowsRotation = true;
@@ -54,20 +55,18 @@ namespace Learning
             
             // While C is held windowsRotation is false, which blocks drag rotation; releasing C
             // turns it back on.
-            InputController.c_press_event += (ctx) =>
+            InputController.c_press_event += _onCPress = (ctx) =>
             {
                 Debug.Log($"is c button pressed : {ctx.ReadValueAsButton()}");
                 windowsRotation = !ctx.ReadValueAsButton();
             };
         }
 
-        /// <summary>
-        /// The C-button lambda cannot be removed here because it is anonymous.
-        /// </summary>
         private void OnDestroy()
         {
             InputController.screenPointEvent -= OnScreenDrag;
             InputController.playerMoveEvent -= OnPlayerMove;
+            InputController.c_press_event -= _onCPress;
         }
 
         public void OnPlayerMove(InputAction.CallbackContext ctx)
@@ -178,6 +177,7 @@ namespace Learning
         {
             // Keeps the current viewing direction and resets the camera to exactly distance units
             // from the focus; the delta argument is ignored.
+            if (focusedObject == null) return;
             Vector3 direction = (transform.position - focusedObject.position).normalized;
             transform.position = focusedObject.position + direction * distance;
             transform.LookAt(focusedObject);

@@ -28,6 +28,7 @@ namespace Learning
         public SpriteRenderer locationSprite;
         public SpriteRenderer whiteSprite;
         public GameObject[] otherContent;
+        private System.Action<InputAction.CallbackContext> _onClick;
 
         [ContextMenu("Set Names Correctly")]
         void SetNames()
@@ -44,7 +45,7 @@ namespace Learning
             SetBuildingSprite();
             // Every MapCity subscribes to the same event. Each one raycasts and acts only when the
             // hit collider belongs to itself.
-            InputController.screenClickEvent += (ctx) =>
+            InputController.screenClickEvent += _onClick = (ctx) =>
             {
                 if(ctx.phase == InputActionPhase.Performed)
                 {
@@ -82,6 +83,11 @@ namespace Learning
                 }
                 
             };
+        }
+
+        private void OnDestroy()
+        {
+            InputController.screenClickEvent -= _onClick;
         }
         /// <summary>
         /// allContent and the location and white sprites are always shown. display toggles only

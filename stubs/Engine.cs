@@ -92,6 +92,7 @@ namespace UnityEngine
             => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out int i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = JsonValue.Create(value);
         public static void SetString(string key, string value) => Values[key] = JsonValue.Create(value);
+        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {

@@ -53,11 +53,12 @@ namespace Tests
             var building = Saved(game, Accessories.buildingDataFileName).itemDataList;
             Assert.All(ids, id => Assert.Contains(building, d => d.itemId == id));
 
-            // a later start keeps the building data it has, the gift included
+            // a later start keeps the building data it has, the gift included, and the pieces' ids
             var gift = building.First(d => d.itemId == ids[0]);
             StartMain(game.Data);
             var kept = Saved(game, Accessories.buildingDataFileName).itemDataList.First(d => d.itemId == ids[0]);
             Assert.Equal((gift.isLocked, gift.totalPurchased), (kept.isLocked, kept.totalPurchased));
+            Assert.Equal(ids, Host.Scenes.ShopItems.SelectMany(s => s.GetBuildingItemsAll()).Select(b => b.GetItemId()));
         }
 
         [Fact]
@@ -85,6 +86,16 @@ namespace Tests
             Assert.False(gate.GetItemData().isLocked);
             Assert.Equal("1", gate.remainingShopItems.remainingItemsText.text);
             Assert.Equal("15", game.Get<TMP_Text>($"{Shop}/Coins").text);
+
+            // Main started with no building data: the shop fills, a purchase is saved, the gift waits
+            var items = Host.Scenes.ShopItems[0].GetBuildingItemsAll();
+            for (int i = 0; i < items.Length; i++) items[i].SetItemId("piece_" + i);
+            game = new Game("Main");
+            Assert.DoesNotContain("Error", game.Do("wait 0.4", "menu Shop UI Controller Set Test Coins", "click Canvas/Shop Button", "wait 0.4", $"click {Shop}/Items/#1", "wait 0.4", "click Canvas/Confirm/Yes"));
+            Assert.Equal(4, Pieces(game).Length);
+            var bought = Assert.Single(Saved(game, Accessories.buildingDataFileName).itemDataList);
+            Assert.Equal(("piece_1", false, Pieces(game)[1].remainingShopItems.GetRemainingItems()), (bought.itemId, bought.isLocked, bought.totalPurchased));
+            Assert.False(PlayerPrefs.HasKey("GiftOneItem"));
         }
 
         [Fact]
@@ -96,6 +107,8 @@ namespace Tests
             Assert.Equal(new[] { false, true, true, true }, pieces.Select(p => p.GetItemData().isLocked));
             Assert.Equal(new[] { "1", "0", "0", "0" }, pieces.Select(p => p.remainingShopItems.remainingItemsText.text));
             Assert.All(pieces, p => Assert.Equal("/1", p.remainingShopItems.exactItemsText.text));
+            var gift = Host.Scenes.ShopItems[0].GetBuildingItemsAll()[0].GetItemId();
+            Assert.Single(Saved(game, Accessories.buildingDataFileName).itemDataList, d => d.itemId == gift); // no second entry
         }
 
         [Fact]
@@ -117,6 +130,10 @@ namespace Tests
             Assert.Equal("Appear", animator.state);
             Assert.Equal("SolomonTemple Building", building.sprite.name);
             Assert.Equal(4, Pieces(game).Length);
+
+            game.Do($"click {Shop}/Right", $"click {Shop}/Right", "wait 0.4"); // two quick presses: one set
+            Assert.Equal("BuildingB Building", building.sprite.name);
+            Assert.Equal(Host.Scenes.ShopItems[2].GetBuildingItemsAll().Length, Pieces(game).Length);
         }
 
         [Fact]

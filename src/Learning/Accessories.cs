@@ -118,7 +118,7 @@ namespace Learning
                     }
                 }
                 
-                // Existing entries are copied over only when the new id is not already present.
+                // An id that is already taken is drawn again, so every entry is kept.
                 if(!containsRandomId)
                 {
                     foreach (var existingData in existingBuildingItemData.itemDataList)
@@ -129,7 +129,7 @@ namespace Learning
                 }
                 else
                 {
-                    itemDataList.Add(newItemData);
+                    return GetRandomID();
                 }
             }
             else

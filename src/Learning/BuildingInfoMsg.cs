@@ -12,6 +12,7 @@ namespace Learning
     {
         public TMP_Text msgText;
         public ParticleSystem[] particleSystems;
+        private int _shownCount;
 
         void Start()
         {
@@ -30,10 +31,10 @@ namespace Learning
             }
 
             scaleUIText.Execute();
-            // The text stays scaled in for 2500 ms; calls that overlap can undo each other's
-            // scaling early.
+            // The text stays scaled in for 2500 ms after the latest call.
+            int shown = ++_shownCount;
             await Task.Delay(2500);
-            scaleUIText.Undo();
+            if (shown == _shownCount) scaleUIText.Undo();
         }
     }
 }

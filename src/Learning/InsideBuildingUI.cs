@@ -49,7 +49,7 @@ namespace Learning
         /// </summary>
         private async void OnYesClicked()
         {
-            _uiScale.Execute();
+            _uiScale.Undo();
             await Task.Delay(500);
             SceneManager.LoadScene(buildingMechanicsSceneIndex);
         }

@@ -23,6 +23,7 @@ namespace Learning
 
         public Transform shopItemsParent;
         private List<ShopItemUI> _shopItemUIList = new List<ShopItemUI>();
+        private int _spawnCount;
         public ShopItemUI shopItemUIPrefab;
         public Image referenceBuildingImage;
         public TMP_Text coinText;
@@ -145,7 +146,8 @@ namespace Learning
 
         /// <summary>
         /// The "GiftOneItem" key is written before the gift is applied, so the gift is never
-        /// granted twice, even if the rest of this method does not finish.
+        /// granted twice. With no building data to hold it yet, the key is taken back so a later
+        /// start gives the gift.
         /// </summary>
         private void GiftOneItem()
         {
@@ -155,6 +157,7 @@ namespace Learning
 
 
             GameData.TryLoadData<BuildingItemData>(Accessories.buildingDataFileName, out BuildingItemData buildingItemData);
+            if (buildingItemData == null) { PlayerPrefs.DeleteKey("GiftOneItem"); return; }
 
             Debug.Log($"Part 2 is running");
                 ItemData temp = new ItemData();
@@ -170,7 +173,8 @@ namespace Learning
                     }
                 }
 
-                buildingItemData.itemDataList.Add(temp);
+                // The gift gets an entry of its own only when the list has none for it.
+                if (temp.itemId == null) buildingItemData.itemDataList.Add(new ItemData() { itemId = BuildingItemForGift.GetItemId(), totalPurchased = 1 });
                 // The old save is deleted before the updated list is written.
                 GameData.DeleteData(Accessories.buildingDataFileName);
                 GameData.SaveData(Accessories.buildingDataFileName, buildingItemData);
@@ -231,7 +235,10 @@ namespace Learning
             // the new one appears. A right move uses the first pair of states and a left move the
             // "2" pair.
             animator.CrossFade(state, 0.1f);
+            // A later spawn started during the delay builds the set; this one stops here.
+            int spawn = ++_spawnCount;
             await Task.Delay(300);
+            if (spawn != _spawnCount) return;
             animator.CrossFade(state2, 0.1f);
 
             //Set building sprite
@@ -307,6 +314,10 @@ namespace Learning
 
                             //Update in file
                             GameData.TryLoadData<BuildingItemData>(Accessories.buildingDataFileName, out BuildingItemData buildingItemData);
+                            // A piece with no saved entry yet gets one, so the purchase is kept.
+                            if (buildingItemData == null) buildingItemData = new BuildingItemData();
+                            if (!buildingItemData.itemDataList.Any(d => d.itemId == item.GetItemData().itemId))
+                                buildingItemData.itemDataList.Add(new ItemData() { itemId = item.GetItemData().itemId });
 
                             if (buildingItemData != null)
                             {

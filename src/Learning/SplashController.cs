@@ -26,11 +26,13 @@ namespace Learning {
         }
         void Assign() {
             var itemData = new List<ItemData>();
+            GameData.TryLoadData<BuildingItemData>(Accessories.buildingDataFileName, out BuildingItemData savedData);
             foreach (var item in _shopItems) {
                 foreach (var buildingItem in item.GetBuildingItemsAll()) {
-                    // A new random id is written to every building item on each run, so the ids
-                    // saved here replace any ids set earlier on these items.
-                    var (id, success) = Accessories.GetRandomID();
+                    // A later run gives each building item back the id saved for it, in the same
+                    // order, so its saved state stays its own; only the first run draws new ids.
+                    var (id, success) = savedData != null && itemData.Count < savedData.itemDataList.Count
+                        ? (savedData.itemDataList[itemData.Count].itemId, false) : Accessories.GetRandomID();
                     buildingItem.SetItemId($"{id}");
                     itemData.Add(new ItemData() {
                         isLocked = true,
@@ -54,8 +56,8 @@ namespace Learning {
         async void CheckForBuildingData() {
             bool success = GameData.TryLoadData<BuildingItemData>(Accessories.buildingDataFileName, out BuildingItemData buildingItemData);
             var itemData = new List<ItemData>();
-            // The building data file is written only when loading it fails, so an existing file
-            // keeps its ids even after Assign has given the items new ids.
+            // The building data file is written only when loading it fails; an existing file
+            // keeps the ids that Assign gave back to the items.
             if (!success) {
                 foreach (var item in _shopItems) {
                     foreach (var buildingItem in item.GetBuildingItemsAll()) {

@@ -83,7 +83,7 @@ namespace Learning
                         var allHits = Physics.RaycastAll(_lastRay, Mathf.Infinity, layerMask);
                         // The nearest BuildingElement hit is taken, raising buildingElementChangeEvent
                         // once.
-                        foreach (var hit in allHits.OrderBy(hit => hit.distance))
+                        foreach (var hit in allHits.OrderBy(h => h.distance))
                         {
                             if (hit.collider.gameObject.TryGetComponent(out BuildingElement buildingElement))
                             {

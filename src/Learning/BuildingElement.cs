@@ -44,7 +44,7 @@ namespace Learning
             // saved, so placed parts survive a reload.
             SetMaterialsToTransparent();
             LoadElement();
-            BuildingTempleController.Instance.buildingElementChangeEvent += OnChangeBuildimgElement;
+            BuildingTempleController.Instance.buildingElementChangeEvent += OnChangeBuildingElement;
         }
 
         private void SetMaterialsToTransparent()
@@ -54,7 +54,7 @@ namespace Learning
         }
 
 
-        private async void OnChangeBuildimgElement(BuildingElement buildingElement, TempleElementUI templeElementUI)
+        private async void OnChangeBuildingElement(BuildingElement buildingElement, TempleElementUI templeElementUI)
         {
             if (!CAN_CHECK_AUTHENTICATION) return;
 
@@ -187,9 +187,9 @@ namespace Learning
             _meshRenderer.enabled = true;
             _meshRenderer.material.color = defaultHighlightColor;
             Material[] materials = _meshRenderer.materials;
-            foreach (var VARIABLE in materials)
+            foreach (var material in materials)
             {
-                VARIABLE.color = defaultHighlightColor;
+                material.color = defaultHighlightColor;
             }
 
             GetComponent<Collider>().enabled = false;

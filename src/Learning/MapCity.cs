@@ -55,10 +55,10 @@ namespace Learning
 
                     if(hitInfo.collider != null)
                     {
-                        hitInfo.collider.gameObject.TryGetComponent<MapCity>(out var _mapCity);
-                        if(_mapCity != null)
+                        hitInfo.collider.gameObject.TryGetComponent<MapCity>(out var mapCity);
+                        if(mapCity != null)
                         {
-                            if(_mapCity == this)
+                            if(mapCity == this)
                             {
                                 if(BothCityAndBuildingExists(this))
                                 {
@@ -226,14 +226,14 @@ namespace Learning
             float desiredDuration = MapController.Instance.animationDuration;
             float elapsedTime = 0;
 
-            float scaleMultiplierTest = MapController.Instance.scaleMultiplier;
+            float scaleMultiplier = MapController.Instance.scaleMultiplier;
             Vector3 startScale;
             Vector3 targetScale;
 
             if (isHovering)
             {
                 startScale = city.transform.localScale;
-                targetScale = startScale * scaleMultiplierTest;
+                targetScale = startScale * scaleMultiplier;
                 Debug.Log($"Coroutine hovering");
             }
             else

@@ -152,10 +152,10 @@ namespace Learning
                 // One below the background, so the background covers all other elements.
                 spriteRenderer.sortingOrder = darkBackground.sortingOrder - 1;
             }
-            SpriteRenderer foundElementSpireRenderer = puzzleElement.GetComponent<SpriteRenderer>();
+            SpriteRenderer foundElementSpriteRenderer = puzzleElement.GetComponent<SpriteRenderer>();
             // Fixed order 5 puts the found element in front; this assumes the background's order
             // is below 5.
-            foundElementSpireRenderer.sortingOrder = 5;
+            foundElementSpriteRenderer.sortingOrder = 5;
         }
 
         /// <summary>

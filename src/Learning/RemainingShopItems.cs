@@ -16,7 +16,7 @@ namespace Learning
         public TMP_Text exactItemsText;
 
         private int _exactItems;
-        public void SetReaminingItems(int totalItems)
+        public void SetRemainingItems(int totalItems)
         {
 
             try

@@ -49,7 +49,7 @@ namespace Learning {
             _price = price;
             _itemData = itemData;
 
-            remainingShopItems.SetReaminingItems(itemData.totalPurchased);
+            remainingShopItems.SetRemainingItems(itemData.totalPurchased);
 
             mainItemImage.sprite = sprite;
         }

@@ -112,14 +112,14 @@ namespace Learning
 
             if (droppableCityData != null) 
             {
-                List<string> citites = new List<string>();
+                List<string> cities = new List<string>();
                 foreach (var item in droppableCityData.cityDataList)
                 {
-                    citites.Add(item.cityName);
+                    cities.Add(item.cityName);
                 }
 
                 // The city name must match exactly, including case.
-                if (citites.Contains("Jerusalem"))
+                if (cities.Contains("Jerusalem"))
                 {
                     SceneManager.LoadScene(4);
                 }
@@ -272,7 +272,7 @@ namespace Learning
                     if(itemData != null) 
                     { 
                         _item.SetLock(itemData.isLocked);
-                        _item.remainingShopItems.SetReaminingItems(itemData.totalPurchased);
+                        _item.remainingShopItems.SetRemainingItems(itemData.totalPurchased);
                     }    
                 }
             }
@@ -408,9 +408,9 @@ namespace Learning
         /// </summary>
         public void SetTotalCoins(int coinsToAdd)
         {
-            int temp = Accessories.SetTotalCoins(coinsToAdd);
-            Debug.Log($"Set coins method is called, {temp}");
-            coinText.text = temp.ToString();
+            int totalCoins = Accessories.SetTotalCoins(coinsToAdd);
+            Debug.Log($"Set coins method is called, {totalCoins}");
+            coinText.text = totalCoins.ToString();
         }
 
       

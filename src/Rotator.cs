@@ -12,7 +12,7 @@ public class Rotator : MonoBehaviour
     {
         time += Time.deltaTime;
 
-        var val = curve.Evaluate(time); ;
+        var val = curve.Evaluate(time);
         // Each frame adds curve(time) × speed degrees of yaw, and pitch and roll are set to zero.
         transform.rotation = Quaternion.Euler(new(0, transform.rotation.eulerAngles.y + val * speed, 0));
     }

@@ -7,7 +7,7 @@ public class SkyboxChanger : MonoBehaviour
 
     public void Awake ()
     {
-        dropDown = GetComponent<Dropdown>() as Dropdown;
+        dropDown = GetComponent<Dropdown>();
     }
 
     public void ChangeSkybox()

@@ -151,7 +151,7 @@ namespace Learning
                     
                     PuzzleElement[] elements = _currentPuzzle.GetPuzzleElements();
                     // Picks the first element whose sprite matches the hinted tray sprite.
-                    PuzzleElement element = elements.Where(element => element.elementSprite == randomElementSprite).First().GetComponent<PuzzleElement>();
+                    PuzzleElement element = elements.Where(element => element.elementSprite == randomElementSprite).First();
 
                     element.PointerEnter();
 

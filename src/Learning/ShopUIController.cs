@@ -399,7 +399,7 @@ namespace Learning
         /// </summary>
         public int GetTotalCoins()
         {
-            coinText.text = Accessories.GetTotalCoins().ToString(); ;
+            coinText.text = Accessories.GetTotalCoins().ToString();
             return int.Parse(coinText.text);
         }
 

@@ -43,7 +43,6 @@ namespace Learning {
                     if (mainCamera == null) {
                         Debug.Log("Bro there's no main camera");
                     }
-                    var zoomValue = value;
 
                     // Pulls the size back 0.1 inside the limit before applying the step; the
                     // result is then kept within the limits, so with both limits at 5 it stays 5.
@@ -55,7 +54,7 @@ namespace Learning {
                     }
                     // Positive input (wheel up, fingers apart) shrinks the orthographic size,
                     // which zooms in.
-                    mainCamera.orthographicSize = Mathf.Clamp(mainCamera.orthographicSize - zoomValue * zoomMultiplier, cameraMinSizeLimit, cameraMaxSizeLimit);
+                    mainCamera.orthographicSize = Mathf.Clamp(mainCamera.orthographicSize - value * zoomMultiplier, cameraMinSizeLimit, cameraMaxSizeLimit);
                 } catch (Exception ex) {
                     Debug.Log($"ERROR => {ex.Message}");
                 }
@@ -127,7 +126,7 @@ namespace Learning {
                     screenZoomEventMobile?.Invoke(deltaMagnitudeDiff > 0f ? 1f : -1f);
                     return;                    
                 }
-                screenZoomEventMobile?.Invoke(deltaMagnitudeDiff > 0f ? 0f : 0f);
+                screenZoomEventMobile?.Invoke(0f);
                 return;
             }
             // Sends a zero zoom every frame without two touches. That zero still runs the clamp in

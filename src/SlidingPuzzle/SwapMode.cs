@@ -50,13 +50,11 @@ namespace SlidingPuzzle
             b.Rect.anchoredPosition = ctx.layout.PositionForIndex(aIdx);
 
             // Update indices
-            int oldA = a.currentIndex;
-            int oldB = b.currentIndex;
-            a.SetCurrentIndex(oldB);
-            b.SetCurrentIndex(oldA);
+            a.SetCurrentIndex(bIdx);
+            b.SetCurrentIndex(aIdx);
 
             selectedA = null;
-            return new PuzzleMove(oldA, oldB);
+            return new PuzzleMove(aIdx, bIdx);
         }
 
         /// <summary>

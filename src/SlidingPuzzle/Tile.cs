@@ -111,7 +111,7 @@ namespace SlidingPuzzle
             pulseCo = StartCoroutine(PulseImage(highlightOverlay, c, seconds));
         }
 
-        private System.Collections.IEnumerator PulseImage(Image img, Color color, float seconds)
+        private IEnumerator PulseImage(Image img, Color color, float seconds)
         {
             // A pulse that cut a running one short keeps that one's base, not its tint.
             var baseC = pulseCo != null ? pulseBase : img.color;

@@ -14,7 +14,7 @@ namespace SlidingPuzzle.UI
             // The swap toggle starts on whenever a manager is assigned. The sliding toggle keeps
             // its scene value.
             if (swapToggle)
-                swapToggle.isOn = manager != null && manager.GetComponent<PuzzleManager>() != null; // sync initial visual
+                swapToggle.isOn = manager != null; // sync initial visual
             if (swapToggle) swapToggle.onValueChanged.AddListener(on => { if (on) manager.SetMode(PuzzleMode.Swap); });
             if (slidingToggle) slidingToggle.onValueChanged.AddListener(on => { if (on) manager.SetMode(PuzzleMode.Sliding); });
         }

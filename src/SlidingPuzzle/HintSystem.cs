@@ -29,7 +29,7 @@ namespace SlidingPuzzle
         [SerializeField] GameObject buyHintPanel;        // Panel inside Active Area
         [SerializeField] GameObject notEnoughCoinsPanel; // Optional (global)
         [Header("Counters / UI")]
-        [SerializeField] Text hintCounterLabel;          // free + paid hints left (existing)
+        [SerializeField] Text hintCounterLabel;          // free + paid hints left
         [SerializeField] List<Text> coinLabels;          // wallet-updated labels
         [SerializeField] float extraPulseSeconds = 0f;   // optional
 
@@ -46,7 +46,7 @@ namespace SlidingPuzzle
         [SerializeField] Button buyCloseButton;     // Optional: close panel
 
         // ---------------------------
-        // Lifetime FREE pool (NEW)
+        // Lifetime FREE pool
         // ---------------------------
         [Header("Lifetime Free Hint (Global)")]
         [SerializeField] bool useLifetimeFreeHint = true;                  // enable lifetime pool
@@ -70,7 +70,7 @@ namespace SlidingPuzzle
         {
             if (!manager) manager = FindAnyObjectByType<PuzzleManager>();
 
-            // --- NEW: seed lifetime free hints once ---
+            // seed lifetime free hints once
             EnsureLifetimePoolInitialized();
 
             if (buyCloseButton)
@@ -417,7 +417,7 @@ namespace SlidingPuzzle
         }
 
         // =========================
-        // LIFETIME FREE HINT HELPERS (NEW)
+        // LIFETIME FREE HINT HELPERS
         // =========================
         void EnsureLifetimePoolInitialized()
         {

@@ -19,7 +19,7 @@ namespace SlidingPuzzle
         [Range(2, 8)] public int gridSize = 3;       // NxN
 
         [Header("Timer")]
-        public bool useTimer = true;                 // if false, PlayerController timer logic can be skipped
+        public bool useTimer = true;                 // if false, PuzzleManager skips its timer logic
         /// <summary>
         /// Clamped to 10 to 600 in the Inspector, which shows as 00:10 to 10:00.
         /// </summary>
